@@ -1,0 +1,3 @@
+namespace AppV_Manage
+{
+}
