@@ -39,11 +39,10 @@ namespace AppV_Manage
                     pkgstart = message.IndexOf("user SID:");
                     pkgend = message.Substring(pkgstart + 9).IndexOf(",");
                     UserSID = message.Substring(pkgstart + 9, pkgend);
-                    // The id is taken as everything after "VE id:" minus the final character, so
-                    // for the shown text Convert.ToInt32 gets " 28, package..." and throws. The
-                    // remaining fields are already set by then.
+                    // The VE id ends at the first period or comma after the marker, so
+                    // "VE id: 28," gives 28.
                     pkgstart = message.IndexOf("VE id:");
-                    pkgend = message.Substring(pkgstart + 6).Length - 1;
+                    pkgend = message.Substring(pkgstart + 6).IndexOfAny(new char[] { '.', ',' });
                     VeId = Convert.ToInt32(message.Substring(pkgstart + 6, pkgend));
                 }
                 catch (Exception e)

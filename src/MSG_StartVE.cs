@@ -47,10 +47,9 @@ namespace AppV_Manage
                     pkgend = message.Substring(pkgstart + 9).IndexOf(",");
                     UserSID = message.Substring(pkgstart + 9, pkgend);
                     pkgstart = message.IndexOf("VE id:");
-                    // The VE id runs from after "VE id:" to the end of the message, minus one
-                    // trailing character. Because "VE id:" first appears in "VE id: 28. -", this
-                    // conversion fails on the example text shown above.
-                    pkgend = message.Substring(pkgstart + 6).Length - 1;
+                    // The VE id ends at the first period or comma after the marker, so both
+                    // "VE id: 28." and "VE id: 28," give 28.
+                    pkgend = message.Substring(pkgstart + 6).IndexOfAny(new char[] { '.', ',' });
                     VeId = Convert.ToInt32(message.Substring(pkgstart + 6, pkgend));
                 }
                 catch (Exception e)

@@ -151,7 +151,7 @@ namespace AppV_Manage
 
                     if (data != null)
                     {
-                        string[] parts = data.Split(new char[] { ';' });
+                        string[] parts = data.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
                         List<String> retlist = new List<string>();
                         foreach (string s in parts)
                         {
