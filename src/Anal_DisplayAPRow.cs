@@ -1,4 +1,4 @@
-using static AppV_Manage.AppVManifest;
+using AppV_Manage.AppVManifest;
 
 namespace AppV_Manage
 {

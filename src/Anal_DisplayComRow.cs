@@ -454,7 +454,7 @@ namespace AppV_Manage
                     }
                 }
 
-                if (cl.implementedcategories != null && cl.implementedcategories.Count > 0)
+                if (cl.implementedcategies != null && cl.implementedcategies.Count > 0)
                 {
                     SubType = SubType + "w/Categories ";
                     #region
@@ -463,8 +463,8 @@ namespace AppV_Manage
                     Create_ExDetailTreSource_IfNeeded();
                     Anal_DisplayComExDetail_Implementations Implementations = new Anal_DisplayComExDetail_Implementations();
                     Implementations.Label = "Implemented Categories ";
-                    Implementations.Value = "(" + cl.implementedcategories.Count().ToString("N0") + ")";
-                    foreach (AppVManifest.ComImplementedCategory cat in cl.implementedcategories)
+                    Implementations.Value = "(" + cl.implementedcategies.Count().ToString("N0") + ")";
+                    foreach (AppVManifest.ComImplementedCategory cat in cl.implementedcategies)
                     {
                         Anal_DisplayComExDetail_Implementation Implementation = new Anal_DisplayComExDetail_Implementation();
                         if (cat.id!=null)

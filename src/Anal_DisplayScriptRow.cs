@@ -1,5 +1,5 @@
 using AppV_Manage;
-using static AppV_Manage.AppVManifest;
+using AppV_Manage.AppVManifest;
 
 namespace AppV_Manage
 {

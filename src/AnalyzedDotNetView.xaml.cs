@@ -29,7 +29,7 @@ public partial class AnalyzedDotNetView : Window
         this.analyzedApplications = analyzedApplications;
         InitializeComponent();
         DG_NonGAC.ItemsSource = this.Items;
-        InformationLabel.Content = Items.Count + " files analyzed. )";
+        InformationLabel.Content = Items.Count + " files analyzed.";
     }
 
     private void Button_Close_Click(object sender, RoutedEventArgs e)
@@ -387,11 +387,12 @@ public partial class AnalyzedDotNetView : Window
     /// <summary>
     /// Expects a target shaped like "[{Token}]\rest": the two characters at the front and the two
     /// around "}" are dropped. Example: "[{ProgramFilesX86}]\App\a.exe" becomes
-    /// "Root\VFS\ProgramFilesX86\App\a.exe".
+    /// "Root\VFS\ProgramFilesX86\App\a.exe". A string with no '}' is returned unchanged.
     /// </summary>
     private string TranslateBracketToRootForm(string targetstring)
     {
         var i = targetstring.IndexOf('}');
+        if (i < 0) return targetstring;
         return "Root\\VFS\\" + targetstring.Substring(2, i - 2) + targetstring.Substring(i + 2);
     }
 

@@ -296,7 +296,7 @@ namespace AppV_Manage
                                 reg.x86 = ParseAnActiveX_RegX86(xR.ReadSubtree());
                                 break;
                             case "X64":
-                                reg.x86 = ParseAnActiveX_RegX64(xR.ReadSubtree());
+                                reg.x64 = ParseAnActiveX_RegX64(xR.ReadSubtree());
                                 break;
                             default:
                                 Unknown4Debug(xR.Name);

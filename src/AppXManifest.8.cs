@@ -1,5 +1,4 @@
 using AppV_Manage.AppVManifest;
-using AppVSequencer.packageFunctions;
 using System;
 using System.Collections.Generic;
 using System.Management.Automation.Runspaces;
@@ -8,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using System.Xml.Linq;
-using static AppVSequencer.packageFunctions.SequencerDebug;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace AppV_Manage
@@ -168,6 +166,474 @@ namespace AppV_Manage
                 }
             }
             return rString;
+        }
+
+        //*****************************************************
+        // COM Class and ProgId detail subroutines
+        //*****************************************************
+        /// <summary>
+        /// Reads a DataFormat subtree: the Default text and each Format (Index and Value
+        /// attributes) in document order.
+        /// </summary>
+        private ComDataFormat ParseCommDataFormat(XmlReader xC)
+        {
+            ComDataFormat df = new ComDataFormat();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        string comEle;
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "DATAFORMAT":
+                                break;
+                            case "DEFAULT":
+                            case "FORMAT":
+                                bool com4 = true;
+                                while (com4)
+                                {
+                                    comEle = ElementStripAndUpper(xC.Name);
+                                    switch (comEle)
+                                    {
+                                        case "DEFAULT":
+                                            try
+                                            {
+                                                df.Default = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.x.DataFormat.Default ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "FORMAT":
+                                            // Attributes only, so the reader does not move and the
+                                            // check below ends the loop.
+                                            ComFormat cf = new ComFormat();
+                                            cf.index = xC.GetAttribute("Index");
+                                            cf.value = xC.GetAttribute("Value");
+                                            df.FormatsList.Add(cf);
+                                            break;
+                                        default:
+                                            Unknown4Debug(xC.Name);
+                                            ManifestDebugToLog(11, "AppXManifest:COM.x.DataFormat Unknown element=" + xC.Name);
+                                            break;
+                                    }
+                                    if (comEle.Equals(ElementStripAndUpper(xC.Name)) || xC.NodeType != XmlNodeType.Element)
+                                    {
+                                        com4 = false;
+                                    }
+                                }
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.x.DataFormat Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return df;
+        }
+
+        /// <summary>
+        /// Reads a MiscStatus subtree: the Default text and each Aspect (Value and OleMisc
+        /// attributes). AspectList is created with the first Aspect, so it stays null without one.
+        /// </summary>
+        private ComMiscStatus ParseComMiscStatus(XmlReader xC)
+        {
+            ComMiscStatus ms = new ComMiscStatus();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        string comEle;
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "MISCSTATUS":
+                                break;
+                            case "DEFAULT":
+                            case "ASPECT":
+                                bool com4 = true;
+                                while (com4)
+                                {
+                                    comEle = ElementStripAndUpper(xC.Name);
+                                    switch (comEle)
+                                    {
+                                        case "DEFAULT":
+                                            try
+                                            {
+                                                ms.Default = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.x.MiscStatus.Default ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "ASPECT":
+                                            ComAspect ca = new ComAspect();
+                                            ca.aspectvalue = xC.GetAttribute("Value");
+                                            ca.olemisc = xC.GetAttribute("OleMisc");
+                                            if (ms.AspectList == null)
+                                                ms.AspectList = new List<ComAspect>();
+                                            ms.AspectList.Add(ca);
+                                            break;
+                                        default:
+                                            Unknown4Debug(xC.Name);
+                                            ManifestDebugToLog(11, "AppXManifest:COM.x.AspectList.Aspect Unknown element=" + xC.Name);
+                                            break;
+                                    }
+                                    if (comEle.Equals(ElementStripAndUpper(xC.Name)) || xC.NodeType != XmlNodeType.Element)
+                                    {
+                                        com4 = false;
+                                    }
+                                }
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.x.MiscStatus Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return ms;
+        }
+
+        /// <summary>
+        /// Reads a Verbs subtree into a list of ComVerb (Index and Value attributes of each Verb).
+        /// The list is empty, not null, when there are no verbs.
+        /// </summary>
+        private List<ComVerb> ParseComVerbs(XmlReader xC)
+        {
+            List<ComVerb> vl = new List<ComVerb>();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "VERBS":
+                                break;
+                            case "VERB":
+                                ComVerb cv = new ComVerb();
+                                cv.Index = xC.GetAttribute("Index");
+                                cv.Value = xC.GetAttribute("Value");
+                                vl.Add(cv);
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.x.Verbs Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return vl;
+        }
+
+        /// <summary>
+        /// Reads an ImplementedCategories subtree. Each Category is handed to
+        /// ParseAComImplementedCategory through its own subtree; a failure on one is logged and the
+        /// others are still read.
+        /// </summary>
+        private List<ComImplementedCategory> ParseComXImplementedCategories(XmlReader xC)
+        {
+            List<ComImplementedCategory> cl = new List<ComImplementedCategory>();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "IMPLEMENTEDCATEGORIES":
+                                break;
+                            case "CATEGORY":
+                                try
+                                {
+                                    ComImplementedCategory ci = ParseAComImplementedCategory(xC.ReadSubtree());
+                                    if (ci != null)
+                                    {
+                                        cl.Add(ci);
+                                    }
+                                }
+                                catch (Exception eE)
+                                {
+                                    ManifestDebugToLog(10, "AppXManifest:COM.x.ImplementedCategories.Category ERR=" + eE.Message);
+                                }
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.x.ImplementedCategories Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return cl;
+        }
+
+        /// <summary>
+        /// Reads an EnableFullPage subtree: each Extension (Name and Desc attributes) in document
+        /// order.
+        /// </summary>
+        private ComEnableFullPage ParseComXEnableFullPage(XmlReader xC)
+        {
+            ComEnableFullPage fp = new ComEnableFullPage();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "ENABLEFULLPAGE":
+                                break;
+                            case "EXTENSION":
+                                CommFullPageExtension fe = new CommFullPageExtension();
+                                fe.Name = xC.GetAttribute("Name");
+                                fe.Desc = xC.GetAttribute("Desc");
+                                fp.extensions.Add(fe);
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.x.EnableFullPage Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return fp;
+        }
+
+        /// <summary>
+        /// Reads a ProgId's StdFileEditingProtocol subtree: the Server text and the Verbs list.
+        /// </summary>
+        private ComStdFileEditingProtocol ParseComStdFileEditingProtocol(XmlReader xC)
+        {
+            ComStdFileEditingProtocol sp = new ComStdFileEditingProtocol();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        string comEle;
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "STDFILEEDITINGPROTOCOL":
+                                break;
+                            case "SERVER":
+                            case "VERBS":
+                                bool com4 = true;
+                                while (com4)
+                                {
+                                    comEle = ElementStripAndUpper(xC.Name);
+                                    switch (comEle)
+                                    {
+                                        case "SERVER":
+                                            try
+                                            {
+                                                sp.server = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.ProgId.StdFileEditingProtocol.Server ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "VERBS":
+                                            try
+                                            {
+                                                sp.verblist = ParseComVerbs(xC.ReadSubtree());
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.ProgId.StdFileEditingProtocol.Verbs ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        default:
+                                            Unknown4Debug(xC.Name);
+                                            ManifestDebugToLog(11, "AppXManifest:COM.ProgId.StdFileEditingProtocol Unknown element=" + xC.Name);
+                                            break;
+                                    }
+                                    if (comEle.Equals(ElementStripAndUpper(xC.Name)) || xC.NodeType != XmlNodeType.Element)
+                                    {
+                                        com4 = false;
+                                    }
+                                }
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.ProgId.StdFileEditingProtocol Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return sp;
+        }
+
+        /// <summary>
+        /// Reads one type library Version subtree: VersionNumber, Name, Flags and HelpDirectory
+        /// texts, and each Library (Index, Win32 and Win64 attributes) in document order.
+        /// </summary>
+        private ComTypeLibraryVersion ParseAnComTypeLibraryVersion(XmlReader xC)
+        {
+            ComTypeLibraryVersion tv = new ComTypeLibraryVersion();
+            while (xC.Read())
+            {
+                switch (xC.NodeType)
+                {
+                    case XmlNodeType.Element:
+                        string comEle;
+                        switch (ElementStripAndUpper(xC.Name))
+                        {
+                            case "VERSION":
+                            case "LIBRARIES":
+                                break;
+                            case "VERSIONNUMBER":
+                            case "NAME":
+                            case "FLAGS":
+                            case "HELPDIRECTORY":
+                            case "LIBRARY":
+                                bool com4 = true;
+                                while (com4)
+                                {
+                                    comEle = ElementStripAndUpper(xC.Name);
+                                    switch (comEle)
+                                    {
+                                        case "VERSIONNUMBER":
+                                            try
+                                            {
+                                                tv.versionnumber = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.TypeLibrary.Version.VersionNumber ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "NAME":
+                                            try
+                                            {
+                                                tv.name = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.TypeLibrary.Version.Name ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "FLAGS":
+                                            try
+                                            {
+                                                tv.flags = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.TypeLibrary.Version.Flags ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "HELPDIRECTORY":
+                                            try
+                                            {
+                                                tv.helpdirectory = xC.ReadElementContentAsString();
+                                            }
+                                            catch (Exception eE)
+                                            {
+                                                ManifestDebugToLog(10, "AppXManifest:COM.TypeLibrary.Version.HelpDirectory ERR=" + eE.Message);
+                                            }
+                                            break;
+                                        case "LIBRARY":
+                                            ComTypeLibraryVersionLibrary tl = new ComTypeLibraryVersionLibrary();
+                                            tl.index = xC.GetAttribute("Index");
+                                            tl.win32 = xC.GetAttribute("Win32");
+                                            tl.win64 = xC.GetAttribute("Win64");
+                                            tv.libraries.Add(tl);
+                                            break;
+                                        default:
+                                            Unknown4Debug(xC.Name);
+                                            ManifestDebugToLog(11, "AppXManifest:COM.TypeLibrary.Version Unknown element=" + xC.Name);
+                                            break;
+                                    }
+                                    if (comEle.Equals(ElementStripAndUpper(xC.Name)) || xC.NodeType != XmlNodeType.Element)
+                                    {
+                                        com4 = false;
+                                    }
+                                }
+                                break;
+                            default:
+                                Unknown4Debug(xC.Name);
+                                ManifestDebugToLog(11, "AppXManifest:COM.TypeLibrary.Version Unknown element=" + xC.Name);
+                                break;
+                        }
+                        break;
+                    case XmlNodeType.Attribute:
+                        break;
+                    case XmlNodeType.Whitespace:
+                        break;
+                    case XmlNodeType.EndElement:
+                        break;
+                    default:
+                        Unknown4DebugType(xC.NodeType.ToString());
+                        break;
+                }
+            }
+            return tv;
         }
 
         //*****************************************************

@@ -264,7 +264,7 @@ namespace AppV_Manage
                                         }
                                         catch (Exception ex)
                                         {
-                                            ManifestDebugToLog(10, "AppXManifest:UserScripts ERR=" + ex.Message);
+                                            ManifestDebugToLog(10, "AppXManifest:MachineScripts ERR=" + ex.Message);
                                         }
                                         break;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using AppV_Manage;
-using static AppV_Manage.AppVManifest;
+using AppV_Manage.AppVManifest;
 
 namespace AppV_Manage
 {

@@ -312,8 +312,9 @@ namespace AppV_Manage
         }
 
         /// <summary>
-        /// Emits fixups only for shortcuts whose target ends in .cmd or .bat, compared without
-        /// regard to case. Shortcuts with any other target produce no lines.
+        /// Emits fixups for shortcuts whose target ends in .cmd, .bat or .reg, compared without
+        /// regard to case, and for shortcut files whose name ends with a space. Other shortcuts
+        /// produce no lines.
         /// </summary>
         private List<string> GenerateShortcutList_Passive()
         {
@@ -329,7 +330,7 @@ namespace AppV_Manage
             {
                 if (Sdr.target.ToUpper().EndsWith(".CMD") || Sdr.target.ToUpper().EndsWith(".BAT"))
                 {
-                    // The counter goes up once per matching shortcut, and again for the nested
+                    // The counter goes up once per matching shortcut, and again for the .reg
                     // case below. This keeps every generated PowerShell variable name unique
                     // within the script.
                     index++;
@@ -350,45 +351,43 @@ namespace AppV_Manage
                     {
                         // 17 is the length of "[{User Programs}]". This text is wrapped in a
                         // double-quoted string, hence the double-quote escaping.
-                        string cmd = "$env: APPDATA" + " + '\\Microsoft\\Windows\\Start Menu\\Programs" + PsDoubleQuoteEscape(Sdr.file.Substring(17)) + "'";
+                        string cmd = "$env:APPDATA\\Microsoft\\Windows\\Start Menu\\Programs" + PsDoubleQuoteEscape(Sdr.file.Substring(17));
                         strList.Add("$UserFileUntranslated_" + index.ToString() + " = " + "\"" + cmd + "\"");
                         strList.Add("if (Test-Path -Path $UserFileUntranslated_" + index.ToString() + ") {");
                         strList.Add("   Set-PassiveShortcutFixupCmdBat -Shortcut $UserFileUntranslated_" + index.ToString());
                         strList.Add("}");
                     }
+                }
 
-                    if (Sdr.target.ToUpper().EndsWith(".REG"))
+                if (Sdr.target.ToUpper().EndsWith(".REG"))
+                {
+                    index++;
+                    if (Sdr.file.StartsWith("[{Common Programs}]"))
                     {
-                        index++;
-                        if (Sdr.file.StartsWith("[{Common Programs}]"))
-                        {
-                            string cmd = "$env:ALLUSERSPROFILE + '\\Microsoft\\Windows\\Start Menu\\Programs" + PsSingleQuoteEscape(Sdr.file.Substring(19)) + "'";
-                            strList.Add("$AllUsersFileUntranslated_" + index.ToString() + " = " + cmd);
-                            strList.Add("if (Test-Path -Path $AllUsersFileUntranslated_" + index.ToString() + ") {");
-                            strList.Add("   Fix-ShortcutToReg -LinkPath $AllUsersFileUntranslated_" + index.ToString());
-                            strList.Add("}");
+                        string cmd = "$env:ALLUSERSPROFILE + '\\Microsoft\\Windows\\Start Menu\\Programs" + PsSingleQuoteEscape(Sdr.file.Substring(19)) + "'";
+                        strList.Add("$AllUsersFileUntranslated_" + index.ToString() + " = " + cmd);
+                        strList.Add("if (Test-Path -Path $AllUsersFileUntranslated_" + index.ToString() + ") {");
+                        strList.Add("   Fix-ShortcutToReg -LinkPath $AllUsersFileUntranslated_" + index.ToString());
+                        strList.Add("}");
 
-                        }
-                        if (Sdr.file.StartsWith("[{User Programs}]"))
-                        {
-                            string cmd = "$env: APPDATA" + " + '\\Microsoft\\Windows\\Start Menu\\Programs" + PsDoubleQuoteEscape(Sdr.file.Substring(17)) + "'";
-                            strList.Add("$UserFileUntranslated_" + index.ToString() + " = " + "\"" + cmd + "\"");
-                            strList.Add("if (Test-Path -Path $UserFileUntranslated_" + index.ToString() + ") {");
-                            strList.Add("   Fix-ShortcutToReg -LinkPath $UserFileUntranslated_" + index.ToString());
-                            strList.Add("}");
-                        }
                     }
-
-                    if (Sdr.file.ToLower().EndsWith(" .lnk"))
+                    if (Sdr.file.StartsWith("[{User Programs}]"))
                     {
-                        // The raw shortcut path is used here, escaped for a single-quoted string,
-                        // rather than the translated Start Menu path.
-                        strList.Add("If (Test-Path -Path '" + PsSingleQuoteEscape(Sdr.file) + "') {");
-                        strList.Add("   Set-PassiveShortcutFixupSpaceAtEnd -LinkPath '" + PsSingleQuoteEscape(Sdr.file) + "'");
+                        string cmd = "$env:APPDATA\\Microsoft\\Windows\\Start Menu\\Programs" + PsDoubleQuoteEscape(Sdr.file.Substring(17));
+                        strList.Add("$UserFileUntranslated_" + index.ToString() + " = " + "\"" + cmd + "\"");
+                        strList.Add("if (Test-Path -Path $UserFileUntranslated_" + index.ToString() + ") {");
+                        strList.Add("   Fix-ShortcutToReg -LinkPath $UserFileUntranslated_" + index.ToString());
                         strList.Add("}");
                     }
+                }
 
-
+                if (Sdr.file.ToLower().EndsWith(" .lnk"))
+                {
+                    // The raw shortcut path is used here, escaped for a single-quoted string,
+                    // rather than the translated Start Menu path.
+                    strList.Add("If (Test-Path -Path '" + PsSingleQuoteEscape(Sdr.file) + "') {");
+                    strList.Add("   Set-PassiveShortcutFixupSpaceAtEnd -LinkPath '" + PsSingleQuoteEscape(Sdr.file) + "'");
+                    strList.Add("}");
                 }
             }
 

@@ -1,11 +1,9 @@
 using AppV_Manage.Analyzer;
 using AppV_Manage.AppVManifest;
-using AppV_Manage.Dialogs;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.IO;
 using System.Windows;
-using static AppV_Manage.PkgAppVManifest;
 
 namespace AppV_Manage
 {
@@ -280,7 +278,7 @@ namespace AppV_Manage
 
             // The Browser Plug-Ins cell gets the warning colour if any plug-in row has a warning,
             // or if any browser-extension issue count is above zero.
-            if (aWarningAppsAttached2 || (analyzed_browserExtensions.Count_BrowserExtensionsExtenallyPublishedBadly > 0 || analyzed_browserExtensions.Count_BrowserExtensionsInternalOnly > 0 || analyzed_browserExtensions.Count_BrowserIssuesOverides > 0 || analyzed_browserExtensions.Count_BrowserIssuesOverides > 0))
+            if (aWarningAppsAttached2 || (analyzed_browserExtensions.Count_BrowserExtensionsExtenallyPublishedBadly > 0 || analyzed_browserExtensions.Count_BrowserExtensionsInternalOnly > 0 || analyzed_browserExtensions.Count_BrowserIssuesOverides > 0 || analyzed_browserExtensions.Count_BrowserIssuesDeletions > 0))
             {
                 AVN_BPL.Background = brush_Warning;
             }
@@ -489,9 +487,9 @@ namespace AppV_Manage
                 AVS_Reg1.ToolTip += "\nThe Registry.Dat file is " + p.Archive_RegistryCompressed.ToString("N0") + " bytes.";
             }
 
-            AVS_Reg2.Text = p.Archive_RegistryCompressed.ToString("N0");
+            AVS_Reg2.Text = p.Archive_RegistryUnCompressed.ToString("N0");
             AVS_Reg2.ToolTip = "Uncompressed size of the Registry.DAT.";
-            double Ratio5 = p.Archive_RegistryCompressed / (double)p.Archive_RegistryCompressed;
+            double Ratio5 = p.Archive_RegistryUnCompressed / (double)p.Archive_RegistryCompressed;
             AVS_Reg3.Text = Ratio5.ToString("N2") + " to 1";
             AVS_Reg641.Text = p.Archive_Registry64Compressed.ToString("N0");
             AVS_Reg641.ToolTip = "Size of the Registry64.DAT file inside the package, if present. ";
@@ -500,12 +498,12 @@ namespace AppV_Manage
                 AVS_Reg641.ToolTip += "\nThe Registry64.Dat file is " + p.Archive_Registry64Compressed.ToString("N0") + " bytes.";
             }
 
-            AVS_Reg642.Text = p.Archive_Registry64Compressed.ToString("N0");
+            AVS_Reg642.Text = p.Archive_Registry64UnCompressed.ToString("N0");
             AVS_Reg642.ToolTip = "Uncompressed size of the Registry64.dat.";
             // Registry64.dat may be absent. A zero size shows "n/a" instead of a ratio.
             if (p.Archive_Registry64Compressed > 0)
             {
-                double Ratio6 = p.Archive_Registry64Compressed / (double)p.Archive_Registry64Compressed;
+                double Ratio6 = p.Archive_Registry64UnCompressed / (double)p.Archive_Registry64Compressed;
                 AVS_Reg643.Text = Ratio6.ToString("N2") + " to 1";
             }
             else
@@ -570,6 +568,146 @@ namespace AppV_Manage
             else
             {
                 AVS_Template3.Text = "n/a";
+            }
+        }
+
+        /// <summary>
+        /// Shows the package's configuration settings, read from the manifest as the report's
+        /// settings page reads them. A Default COM mode is shown as Isolated.
+        /// </summary>
+        public void DisplayNewSummaryConfigurations(PkgItem p)
+        {
+            AppVManifest.ExtensionsConfiguration ec = p.PkgAppxManifest.manifest.extensionsconfiguration;
+            AVC_ComMode.Text = (ec.com_mode == AppVManifest.COMMode.Default) ? "Isolated" : ec.com_mode.ToString();
+            AVC_ComMode.ToolTip = "The COM Mode of the package. Isolated spoofs GUIDs inside the virtual COM server, Integrated does not, Off disables virtual COM.";
+            // The InProc and OutOfProc publishing flags only take effect in Integrated mode.
+            AVC_ComInProc.Text = (ec.com_mode == AppVManifest.COMMode.Integrated) ? ec.inprocessenabled.ToString() : "n/a";
+            AVC_ComInProc.ToolTip = "In Integrated COM mode, whether In-process COM objects are published and available externally.";
+            AVC_ComOutProc.Text = (ec.com_mode == AppVManifest.COMMode.Integrated) ? ec.outofprocessenabled.ToString() : "n/a";
+            AVC_ComOutProc.ToolTip = "In Integrated COM mode, whether OutOf-process COM objects are published and available externally.";
+            // The kernel-object mode follows the same rule as the Objects panel.
+            AVC_ObjMode.Text = DISP_OBJS_CONFIG.Text;
+            AVC_ObjMode.ToolTip = DISP_OBJS_CONFIG.ToolTip;
+            AVC_VFSWRITE.Text = p.PkgAppxManifest.manifest.properties.FullVFSWriteMode;
+            AVC_VFSWRITE.ToolTip = "The VFS Write Mode. The default setting redirects writes to VFS files into the user profile using Copy-On-Write; the advanced setting allows the user to overwrite non-binary files.";
+            if (p.PkgAppxManifest.manifest.properties.AppVInProcExt != null && p.PkgAppxManifest.manifest.properties.AppVInProcExt.Length > 1)
+                AVC_InProcExt.Text = p.PkgAppxManifest.manifest.properties.AppVInProcExt;
+            else
+                AVC_InProcExt.Text = "Not specified";
+            AVC_InProcExt.ToolTip = "The InProcessExt Mode (only set in Office2013).";
+            AVC_Bitness.Text = p.PkgAppxManifest.manifest.prerequisites.SequencedOnX64 ? "x64 Clients Only" : "x86/x64 Clients allowed";
+            AVC_Bitness.ToolTip = "A package sequenced on x64 may only be used on x64 clients.";
+            AVC_OsMinimum.Text = p.PkgAppxManifest.manifest.prerequisites.OsMinVersion;
+            AVC_OsMinimum.ToolTip = "The minimum client OS version the package requires.";
+            AVC_OsLimited.Text = p.PkgAppxManifest.manifest.prerequisites.AllOsAreOK ? "All OS Versions OK" : "Limited";
+            AVC_OsLimited.ToolTip = "Whether the package is limited to a list of target client OS versions (listed in the report).";
+            AVC_CustomTemplate.Text = (p.Archive_SequencerTemplateCompressed != 0) ? "Yes" : "No";
+            AVC_CustomTemplate.ToolTip = "Whether the package holds a SequencerTemplate.appvt, which is used automatically on updates to this package.";
+        }
+
+        /// <summary>
+        /// Shows the file, registry and .NET counts. Each registry count carries the matching list
+        /// gathered by Read_VRegistry as its tooltip.
+        /// </summary>
+        public void DisplayNewExtraCounts(PkgItem p)
+        {
+            AVS_CDEntries.Text = p.Archive_NumberEntries.ToString("N0");
+            AVS_CDEntries.ToolTip = "The number of entries (files and folders) in the Central Directory of the archive.";
+            AVS_FldrsEmpty.Text = p.Archive_NumEmptyDirs.ToString("N0");
+            AVS_FldrsEmpty.ToolTip = "The number of empty folders listed in FilesystemMetadata.xml.";
+            AVS_FldsrOpaque.Text = p.Archive_NumOpaqueDirs.ToString("N0");
+            AVS_FldsrOpaque.ToolTip = "The number of folders marked opaque (override local) in FilesystemMetadata.xml.";
+            AVS_LongestFilePath.Text = p.Archive_LongestEntriesFilepathLength.ToString("N0");
+            AVS_LongestFilePath.ToolTip = "The length of the longest file path inside the archive.";
+
+            AVS_RegistryKeysMerge.Text = Count_RegMergeKeys.ToString("N0");
+            AVS_RegistryKeysMerge.ToolTip = "Registry keys that merge with local keys:\n" + ListOfMergeKeys;
+            AVS_RegistryKeysOverride.Text = Count_RegOverrideKeys.ToString("N0");
+            AVS_RegistryKeysOverride.ToolTip = "Registry keys that override (hide) local keys:\n" + ListOfOverrideKeys;
+            AVS_RegistryDeletionKeys.Text = Count_RegDeletionKeys.ToString("N0");
+            AVS_RegistryDeletionKeys.ToolTip = "Registry keys marked as deleted:\n" + ListOfDeletionKeys;
+            AVS_RegistryValues.Text = Count_RegValues.ToString("N0");
+            AVS_RegistryValues.ToolTip = "Registry values:\n" + ListOfNormalValues;
+            AVS_RegistryDeletionValues.Text = Count_RegDeletionValues.ToString("N0");
+            AVS_RegistryDeletionValues.ToolTip = "Registry values marked as deleted:\n" + ListOfDeletionValues;
+
+            AVS_GAC_DLL.Text = analyzed_DotNetFiles.Num_GAC_dll.ToString("N0");
+            AVS_GAC_DLL.ToolTip = "The number of dlls in the package's GAC folders.";
+            AVS_GAC32_DLL.Text = analyzed_DotNetFiles.Num_GAC_32_dll.ToString("N0");
+            AVS_GAC32_DLL.ToolTip = "The number of dlls in the package's GAC_32 folders.";
+            AVS_GAC64_DLL.Text = analyzed_DotNetFiles.Num_GAC_64_dll.ToString("N0");
+            AVS_GAC64_DLL.ToolTip = "The number of dlls in the package's GAC_64 folders.";
+            AVS_GAC_MSIL_DLL.Text = analyzed_DotNetFiles.Num_GAC_MSIL_dll.ToString("N0");
+            AVS_GAC_MSIL_DLL.ToolTip = "The number of dlls in the package's GAC_MSIL folders.";
+            // Native images are shown as "images/Aux companions"; a Native Image without its Aux
+            // companion is ignored by the client, so a difference brings the warning.
+            DisplayNativeImageCount(AVS_V2_DLL, analyzed_DotNetFiles.Num_NI_V2_dll, analyzed_DotNetFiles.Num_NI_V2_dll_aux, ".Net 2 Native Image dlls");
+            DisplayNativeImageCount(AVS_V2_EXE, analyzed_DotNetFiles.Num_NI_V2_exe, analyzed_DotNetFiles.Num_NI_V2_exe_aux, ".Net 2 Native Image exes");
+            DisplayNativeImageCount(AVS_V4_DLL, analyzed_DotNetFiles.Num_NI_V4_dll, analyzed_DotNetFiles.Num_NI_V4_dll_aux, ".Net 4 Native Image dlls");
+            DisplayNativeImageCount(AVS_V4_EXE, analyzed_DotNetFiles.Num_NI_V4_exe, analyzed_DotNetFiles.Num_NI_V4_exe_aux, ".Net 4 Native Image exes");
+        }
+
+        private void DisplayNativeImageCount(System.Windows.Controls.TextBlock tb, int images, int aux, string what)
+        {
+            tb.Text = images.ToString("N0") + "/" + aux.ToString("N0");
+            tb.ToolTip = "The number of " + what + " and of their Aux companion files.";
+            if (images != aux)
+            {
+                tb.Background = brush_Warning;
+            }
+        }
+
+        /// <summary>
+        /// Shows the counts of items that App-V does not support. Any non-zero count gets the
+        /// colour of the issue it raises.
+        /// </summary>
+        public void DisplayNewUnsupporteds()
+        {
+            AVS_DeviceDriver.Text = analyzed_drivers.DriverCount.ToString("N0");
+            AVS_DeviceDriver.ToolTip = "Driver files/references detected. Drivers cannot be virtualized; if required, extract the driver and install it natively.";
+            if (analyzed_drivers.DriverCount > 0) AVS_DeviceDriver.Background = brush_Error;
+
+            AVS_UNSP_WMI_Count.Text = analyzed_wmiproviders.ProviderList.Count.ToString("N0");
+            AVS_UNSP_WMI_Count.ToolTip = "WMI Providers registered in the package (" + analyzed_wmiproviders.MofList.Count.ToString("N0") + " MOF files). The WMI Provider will not function under App-V.";
+            if (analyzed_wmiproviders.ProviderList.Count > 0 || analyzed_wmiproviders.MofList.Count > 0) AVS_UNSP_WMI_Count.Background = brush_Warning;
+
+            AVS_UNSP_SchedTask_Count.Text = analyzed_timedtasks.Paths.Count.ToString("N0");
+            AVS_UNSP_SchedTask_Count.ToolTip = "Scheduled Tasks in the package. These are unsupported in App-V.";
+            if (analyzed_timedtasks.HasScheduledTasks) AVS_UNSP_SchedTask_Count.Background = brush_Warning;
+
+            AVS_UNSP_RunKey_Count.Text = analyzed_runkeys.Count_RunKeys.ToString("N0");
+            AVS_UNSP_RunKey_Count.ToolTip = "\"Run\" key entries in the package. These will be ineffective.";
+            if (analyzed_runkeys.Count_RunKeys > 0) AVS_UNSP_RunKey_Count.Background = brush_Warning;
+
+            AVS_UNSP_RunOnceKey_Count.Text = analyzed_runoncekeys.Count_RunOnceKeys.ToString("N0");
+            AVS_UNSP_RunOnceKey_Count.ToolTip = "\"RunOnce\" key entries in the package. These will be ineffective.";
+            if (analyzed_runoncekeys.Count_RunOnceKeys > 0) AVS_UNSP_RunOnceKey_Count.Background = brush_Warning;
+        }
+
+        /// <summary>
+        /// Shows the registry policies and Installer Cache files. These work, but can be removed by
+        /// the fix script, so they also set the matching possible fixes.
+        /// </summary>
+        public void DisplayInterestingButSupporteds()
+        {
+            int nPolicies = analyzed_policies.anal_RemovePolicies.Count;
+            AVS_RegistryPolicyValues.Text = nPolicies.ToString("N0");
+            AVS_RegistryPolicyValues.ToolTip = "Registry \"Policy\" items in the package that you might not want in the package.";
+            if (nPolicies > 0)
+            {
+                AVS_RegistryPolicyValues.Background = brush_Interesting;
+                HavePossibleFixes.HavePossiblePoliciesFix = true;
+            }
+
+            AVS_InstallerCacheFiles.Text = analyzed_installercachefiles.InstallerCacheFiles.Count.ToString("N0");
+            AVS_InstallerCacheFiles.ToolTip = "Files in the Installer Cache location of the package. Only those without a detected reference can be removed.";
+            if (analyzed_installercachefiles.InstallerCacheFiles.Count > 0)
+            {
+                AVS_InstallerCacheFiles.Background = brush_Interesting;
+            }
+            if (analyzed_installercachefiles.anyUnReferenced)
+            {
+                HavePossibleFixes.HavePossibleInstallerCacheFix = true;
             }
         }
     }

@@ -4,9 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.IO;
 
-using AppV_Manage.SMSequence;
 using AppV_Manage.AppVManifest;
-using static AppV_Manage.Analyzer;
+using AppV_Manage.Analyzer;
 
 namespace AppV_Manage
 {

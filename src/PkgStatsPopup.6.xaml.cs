@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using AppV_Manage.AppVManifest;
-using static AppV_Manage.Analyzer;
+using AppV_Manage.Analyzer;
 
 namespace AppV_Manage
 {
@@ -44,9 +44,7 @@ namespace AppV_Manage
             SEXT_ThumbNailImageHandlers.ToolTip = "The number of shell extensions that are ThumbNail Image Handlers. Used when you see a supported file.";
             SEXT_ShellLinkAnsiHandlers.Text = "# ShellLinkAnsi: " + p.Archive_NumShellLinkAnsiHandlers.ToString("N0");
             SEXT_ShellLinkAnsiHandlers.ToolTip = "The number of shell extensions that are Shell Link Ansi Handlers.";
-            // This label shows the count returned by p.Archive_NumShellLinkAnsiHandlers, the same
-            // value shown on the ShellLinkAnsi line above.
-            SEXT_ShellLinkHandlers.Text = "# ShellLink: " + p.Archive_NumShellLinkAnsiHandlers.ToString("N0");
+            SEXT_ShellLinkHandlers.Text = "# ShellLink: " + p.Archive_NumShellLinkHandlers.ToString("N0");
             SEXT_ShellLinkHandlers.ToolTip = "The number of shell extensions that are ShellLink Handlers.";
             SEXT_OtherHandlers.Text = "# Other: " + p.Archive_NumOtherHandlers.ToString("N0");
             SEXT_OtherHandlers.ToolTip = "The number of other types of shell extensions present.  We THINK these are unsupported at this time.";

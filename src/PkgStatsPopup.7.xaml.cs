@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using AppVManage.Analyze;
 using AppV_Manage.Analyzer;
-using PkgStats;
 using static System.Net.Mime.MediaTypeNames;
 using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;
-using CellType = AppVManage.Analyze.CellType;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Image = System.Windows.Controls.Image;
 using Window = System.Windows.Window;

@@ -1,16 +1,9 @@
 using AppV_Manage.AppVManifest;
-using AppV_Manage.Depends4Net;
-using AppV_Manage.IntegrationBuilder;
-using AppV_Manage.PkgMgmt;
-using AppV_Manage.Reports;
-using AppV_Manage.SupportFunctions;
-using AppV_Tmplts.TemplateSupport;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
-using static AppV_Manage.Analyzer.Analyze_FontsAnalyze;
 
 namespace AppV_Manage
 {

@@ -405,7 +405,7 @@ namespace AppV_Manage
             Items.Add(new AV5SubListItem("[{SamplePictures}]", @"C:\Users\Public\Pictures\Sample Pictures"));
             Items.Add(new AV5SubListItem("[{CommonVideos}]", @"C:\Users\Public\Videos"));
             Items.Add(new AV5SubListItem("[{SampleVideos}{~}]", @"C:\Users\Public\Videos\SAMPLE~1"));
-            Items.Add(new AV5SubListItem("[{SampleVideos}]", @"C:\Users\Public\Videos\Sample Pictures"));
+            Items.Add(new AV5SubListItem("[{SampleVideos}]", @"C:\Users\Public\Videos\Sample Videos"));
 
             Items.Add(new AV5SubListItem("[{Windows}]", @"C:\windows"));
             Items.Add(new AV5SubListItem("[{Fonts}]", @"C:\windows\Fonts"));

@@ -20,7 +20,6 @@ using System.Resources;
 using Microsoft.Win32;
 using DiagnosticsTracing = Microsoft.Diagnostics.Tracing;
 using System.Runtime.CompilerServices;
-using Microsoft.Win32.TaskScheduler;
 using System.Management;
 using AppV_Manage;
 using System.Diagnostics.Eventing.Reader;

@@ -120,8 +120,8 @@ namespace AppV_Manage.Analyzer
                                 }
                                 else if (k.Name.ToUpper().Equals("EVENTLOG"))           // EVENT LOG SERVICES
                                 {
-                                    // The walk starts with an empty prefix, so log names are
-                                    // relative to the EventLog key.
+                                    // The walk starts with an empty prefix, so log names
+                                    // start with the EventLog key's own name.
                                     ProcessEventLogNode(k, "");
                                 }
                             }
@@ -202,10 +202,9 @@ namespace AppV_Manage.Analyzer
             {
                 foreach (RKey k in Key.ChildNodes)
                 {
-                    // The prefix passed down already includes the child's name, and the child name
-                    // is appended again when building its entry. A child "App" at the top level
-                    // therefore gets the name "App\App".
-                    ProcessEventLogNode(k, PathSoFar + k.Name + "\\");
+                    // The prefix passed down is this key's path, and the child appends its own
+                    // name when building its entry, e.g. "EventLog\Application\MySource".
+                    ProcessEventLogNode(k, PathSoFar + Key.Name + "\\");
                 }
             }
             // Only keys with more than one value and an EventMessageFile become log entries.

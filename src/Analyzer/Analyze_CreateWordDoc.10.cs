@@ -5,9 +5,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Vml;
 using DocumentFormat.OpenXml.Vml.Office;
 using DocumentFormat.OpenXml.Wordprocessing;
-using Every_AppV_Tool.Resources.Classes;
 using AppV_Manage.Analyzer;
-using static Every_AppV_Tool.Resources.Classes.RunningProcess;
 
 namespace AppV_Manage.Analyzer
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using AppVPowershell.Properties;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Math;
@@ -14,9 +13,7 @@ using System.Windows.Media;
 using DocumentFormat.OpenXml.Office2016.Excel;
 using DocumentFormat.OpenXml.Office2021.DocumentTasks;
 using DocumentFormat.OpenXml.Vml.Wordprocessing;
-using Tim.ICSharpCode.SharpZipLib.Zip;
 using Word = DocumentFormat.OpenXml.Wordprocessing;
-using Analysis = MsixCoreLib.Analysis;
 using A = DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml.Drawing.Pictures;
 using DocumentFormat.OpenXml.Office2013.Word;

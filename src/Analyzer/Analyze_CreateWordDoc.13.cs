@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using OpenXmlPowerTools;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 
@@ -13,7 +12,7 @@ namespace AppV_Manage.Analyzer
     partial class Analyze_CreateWordDoc
     {
         /// <summary>
-        /// Builds a four-cell header row that needs at least eight entries in cols and three in
+        /// Builds a four-cell header row that needs at least eight entries in cols and four in
         /// colwidths. The cells hold one, three, two and two stacked paragraphs. A shorter list
         /// throws ArgumentOutOfRangeException before the row is returned.
         /// </summary>
@@ -50,10 +49,9 @@ namespace AppV_Manage.Analyzer
             tc.Append(Doc_NewParagraph2(style, cols[4], cols[5]));
             tr.Append(tc);
 
-            // This cell takes its width from colwidths[2], the same entry as the cell before it.
             tc = new TableCell(
                  new TableCellProperties(
-                    new TableCellWidth() { Type = TableWidthUnitValues.Dxa, Width = colwidths[2].ToString() }));
+                    new TableCellWidth() { Type = TableWidthUnitValues.Dxa, Width = colwidths[3].ToString() }));
             tc.Append(Doc_NewParagraph2(style, cols[6], cols[7]));
             tr.Append(tc);
 

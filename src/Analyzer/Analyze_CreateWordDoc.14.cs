@@ -7,8 +7,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Media;
 
-using AppV.Manage.ExceptionHelper;
-using AppV.Manage.SharedFunctions;
 using Microsoft.Diagnostics.Tracing;
 using Microsoft.Diagnostics.Tracing.Parsers;
 using Microsoft.Diagnostics.Tracing.Parsers.AspNet;
@@ -39,7 +37,7 @@ namespace AppV_Manage.Analyzer
 
             // Row properties must come before any cell, because the schema puts trPr first in a
             // row. Appending them after the cells gives a file Word may reject.
-            _ = row.Append(new TableRowProperties());
+            row.Append(new TableRowProperties());
 
             // Each cell gets its properties before its paragraph, since tcPr must be the first
             // child of a cell.
@@ -49,32 +47,32 @@ namespace AppV_Manage.Analyzer
             // 5000 is the full table width and 1000 gives 20%. Callers must pass values on that
             // scale. colwidths needs at least three entries, or indexing throws
             // ArgumentOutOfRangeException.
-            _ = cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
 
-            _ = cell1.Append(Doc_NewParagraph(style, col1));
+            cell1.Append(Doc_NewParagraph(style, col1));
 
-            _ = row.Append(cell1);
+            row.Append(cell1);
 
 
 
             // The middle cell pairs col2 with col3 in one paragraph built by Doc_NewParagraph2.
             var cell2 = new TableCell();
 
-            _ = cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
-            _ = cell2.Append(Doc_NewParagraph2(style, col2, col3));
+            cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell2.Append(Doc_NewParagraph2(style, col2, col3));
 
-            _ = row.Append(cell2);
+            row.Append(cell2);
 
 
 
 
             var cell4 = new TableCell();
 
-            _ = cell4.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell4.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
 
-            _ = cell4.Append(Doc_NewParagraph(style, col4));
+            cell4.Append(Doc_NewParagraph(style, col4));
 
-            _ = row.Append(cell4);
+            row.Append(cell4);
 
 
             return row;
@@ -87,33 +85,33 @@ namespace AppV_Manage.Analyzer
         {
             var row = new TableRow();
 
-            _ = row.Append(new TableRowProperties());
+            row.Append(new TableRowProperties());
 
             var cell1 = new TableCell();
 
-            _ = cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
 
-            _ = cell1.Append(Doc_NewParagraph(style, col1));
+            cell1.Append(Doc_NewParagraph(style, col1));
 
-            _ = row.Append(cell1);
+            row.Append(cell1);
 
 
 
             var cell2 = new TableCell();
 
-            _ = cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
-            _ = cell2.Append(Doc_NewParagraph2(style, col2, col3));
+            cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell2.Append(Doc_NewParagraph2(style, col2, col3));
 
-            _ = row.Append(cell2);
+            row.Append(cell2);
 
 
             var cell3 = new TableCell();
 
-            _ = cell3.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell3.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
             
-            _ = cell3.Append(Doc_NewParagraph2(style, col4,col5));
+            cell3.Append(Doc_NewParagraph2(style, col4,col5));
 
-            _ = row.Append(cell3);
+            row.Append(cell3);
 
 
             return row;
@@ -128,33 +126,33 @@ namespace AppV_Manage.Analyzer
         {
             var row = new TableRow();
 
-            _ = row.Append(new TableRowProperties());
+            row.Append(new TableRowProperties());
 
             var cell1 = new TableCell();
 
-            _ = cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
 
-            _ = cell1.Append(Doc_NewParagraph(style, col1));
+            cell1.Append(Doc_NewParagraph(style, col1));
 
-            _ = row.Append(cell1);
+            row.Append(cell1);
 
 
 
             var cell2 = new TableCell();
 
-            _ = cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
-            _ = cell2.Append(Doc_NewParagraph2(style, col2, col3));
+            cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell2.Append(Doc_NewParagraph2(style, col2, col3));
 
-            _ = row.Append(cell2);
+            row.Append(cell2);
 
 
             var cell3 = new TableCell();
 
-            _ = cell3.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell3.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
 
-            _ = cell3.Append(Doc_NewParagraph2(style, col4, col5));
+            cell3.Append(Doc_NewParagraph2(style, col4, col5));
 
-            _ = row.Append(cell3);
+            row.Append(cell3);
 
 
             return row;
@@ -168,34 +166,34 @@ namespace AppV_Manage.Analyzer
         {
             var row = new TableRow();
 
-            _ = row.Append(new TableRowProperties());
+            row.Append(new TableRowProperties());
 
             var cell1 = new TableCell();
 
-            _ = cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell1.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Pct }));
 
-            _ = cell1.Append(Doc_NewParagraph(style, col1));
+            cell1.Append(Doc_NewParagraph(style, col1));
 
-            _ = row.Append(cell1);
+            row.Append(cell1);
 
 
 
             var cell2 = new TableCell();
 
-            _ = cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
-            _ = cell2.Append(Doc_NewParagraph2(style, col2, col3));
+            cell2.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell2.Append(Doc_NewParagraph2(style, col2, col3));
 
-            _ = row.Append(cell2);
+            row.Append(cell2);
 
 
             var cell3 = new TableCell();
 
-            _ = cell3.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
+            cell3.Append(new TableCellProperties(new TableCellWidth() { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Pct }));
 
             // The last cell always holds a text pair, whichever overload builds the row.
-            _ = cell3.Append(Doc_NewParagraph2(style, col4, col5));
+            cell3.Append(Doc_NewParagraph2(style, col4, col5));
 
-            _ = row.Append(cell3);
+            row.Append(cell3);
 
 
             return row;

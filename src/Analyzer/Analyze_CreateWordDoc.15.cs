@@ -43,6 +43,93 @@ namespace AppV_Manage.Analyzer
         }
 
         /// <summary>
+        /// Same layout as the text-only overload, except that the middle cell stacks col2, the
+        /// picture col3 and col4. col2 and col4 must not be null.
+        /// </summary>
+        private TableRow Doc_InfoTable_NewRow132(string col1, string col2, Drawing col3, string col4, string col5,
+            List<string> col6, List<int> colwidths, string style)
+        {
+            TableRow tr = new TableRow();
+
+            TableRowProperties trp = new TableRowProperties();
+            tr.Append(trp);
+            TableCell tc1 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc1.Append(Doc_NewParagraph(style, col1));
+            tr.Append(tc1);
+
+            TableCell tc2 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc2.Append(Doc_NewParagraph3(style, col2, col3, col4));
+            tr.Append(tc2);
+
+            TableCell tc3 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc3.Append(Doc_NewParagraph2(style, col5, col6));
+            tr.Append(tc3);
+
+            return tr;
+        }
+
+        /// <summary>
+        /// Builds a four-cell row matching Doc_InfoTable_NewHeaderRow1322. colwidths needs at least
+        /// four entries. The cells hold col1; col2, col3 and col4 stacked (col4 only when neither
+        /// null nor empty); col5 above the entries of col6; col7 above the entries of col8.
+        /// </summary>
+        private TableRow Doc_InfoTable_NewRow1322(string col1, string col2, string col3, string col4, string col5,
+            List<string> col6, string col7, List<string> col8, List<int> colwidths, string style)
+        {
+            TableRow tr = new TableRow();
+
+            TableRowProperties trp = new TableRowProperties();
+            tr.Append(trp);
+            TableCell tc1 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc1.Append(Doc_NewParagraph(style, col1));
+            tr.Append(tc1);
+
+            TableCell tc2 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc2.Append(Doc_NewParagraph3(style, col2, col3, col4));
+            tr.Append(tc2);
+
+            TableCell tc3 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc3.Append(Doc_NewParagraph2(style, col5, col6));
+            tr.Append(tc3);
+
+            TableCell tc4 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[3].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc4.Append(Doc_NewParagraph2(style, col7, col8));
+            tr.Append(tc4);
+
+            return tr;
+        }
+
+        /// <summary>
+        /// Same layout as the text-only overload, except that the second cell stacks col2, the
+        /// picture col3 and col4. col2 and col4 must not be null.
+        /// </summary>
+        private TableRow Doc_InfoTable_NewRow1322(string col1, string col2, Drawing col3, string col4, string col5,
+            List<string> col6, string col7, List<string> col8, List<int> colwidths, string style)
+        {
+            TableRow tr = new TableRow();
+
+            TableRowProperties trp = new TableRowProperties();
+            tr.Append(trp);
+            TableCell tc1 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[0].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc1.Append(Doc_NewParagraph(style, col1));
+            tr.Append(tc1);
+
+            TableCell tc2 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[1].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc2.Append(Doc_NewParagraph3(style, col2, col3, col4));
+            tr.Append(tc2);
+
+            TableCell tc3 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[2].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc3.Append(Doc_NewParagraph2(style, col5, col6));
+            tr.Append(tc3);
+
+            TableCell tc4 = new TableCell(new TableCellProperties(new TableCellWidth { Width = colwidths[3].ToString(), Type = TableWidthUnitValues.Dxa }));
+            tc4.Append(Doc_NewParagraph2(style, col7, col8));
+            tr.Append(tc4);
+
+            return tr;
+        }
+
+        /// <summary>
         /// Inserts a page break at the given paragraph
         /// </summary>
         private Paragraph DOC_AddNewPageToParagraph(Paragraph par)

@@ -358,8 +358,6 @@ namespace AppV_Manage.Analyzer
                     }, cellwidth, "LorroTiaNormal"));
 
             ratio = (double)p.Archive_FilesystemMetadataUnCompressed / (double)p.Archive_FilesystemMetadataCompressed;
-            // Unlike the other rows, this call passes no cellwidth list and gives the style as a
-            // single string.
             table.Append(
                 Doc_InfoTable_NewRow(new List<string>()
                     {
@@ -367,7 +365,7 @@ namespace AppV_Manage.Analyzer
                         "" + p.Archive_FilesystemMetadataCompressed.ToString("N0"),
                         "" + p.Archive_FilesystemMetadataUnCompressed.ToString("N0"),
                         ratio.ToString("N2") + " to 1"
-                    }, "sizes, LorroTiaNormal"));
+                    }, cellwidth, "LorroTiaNormal"));
 
             double ratio2;
             // Only this component is guarded against a zero compressed size, so a package whose

@@ -1,5 +1,3 @@
-using AppVManage;
-using AppV_Manage.AppXPackageRegExtension;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -275,7 +273,7 @@ namespace AppV_Manage.Analyzer
                     myetype = myaa.AnalyzedExeManifest.ManifestType.ToString();
                     // With no manifest, only the type name is shown. Otherwise the elevation value
                     // and the uiAccess value are added after it.
-                    if (myaa.AnalyzedExeManifest.ManifestType != ExeManifest.nomanifest)
+                    if (myaa.AnalyzedExeManifest.ManifestType != ManifestTypes.None)
                     {
                         myetype = myetype + " " + myaa.AnalyzedExeManifest.ManifestHasElevation.ToString();
                         myetype = myetype + " uiAccess=" + myaa.AnalyzedExeManifest.ManifestUIAccess.ToString();
@@ -361,7 +359,7 @@ namespace AppV_Manage.Analyzer
                 mystringarray.Add(mybw);
 
                 myetype = mynappl.AnalyzedExeManifest.ManifestType.ToString();
-                if (mynappl.AnalyzedExeManifest.ManifestType != ExeManifest.nomanifest)
+                if (mynappl.AnalyzedExeManifest.ManifestType != ManifestTypes.None)
                 {
                     myetype = myetype + " " + mynappl.AnalyzedExeManifest.ManifestHasElevation.ToString();
                     myetype = myetype + " uiAccess=" + mynappl.AnalyzedExeManifest.ManifestUIAccess.ToString();

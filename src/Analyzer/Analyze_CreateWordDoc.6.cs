@@ -56,14 +56,10 @@ using C = DocumentFormat.OpenXml.Drawing.Charts;
 using DC = DocumentFormat.OpenXml.Drawing.Charts;
 using DocumentFormat.OpenXml;
 using System.Diagnostics;
-using static AppV_Manage.AppVSequencerClasses;
-using static AppV_Manage.SequencerEventCapture;
-using static AppV_Manage.AppVManifest;
+using AppV_Manage.AppVManifest;
 using System.Security.AccessControl;
 using System.Windows.Interop;
 using System.Security.Principal;
-using static Depends4Net.Depends4Net;
-using static AppV_Manage.PkgMatches;
 using static AppV_Manage.PkgStatsPopup;
 using System.Data.OleDb;
 using DocumentFormat.OpenXml.Validation;
@@ -504,9 +500,7 @@ namespace AppV_Manage.Analyzer
                     " scheduled tasks (Windows Task Scheduler).", false);
                 body.AppendChild(paragraph3);
 
-                // The single column width is 61006, where the other one-column tables on these
-                // pages use 6100; the table is built from whatever value this list holds.
-                List<int> ColList = new List<int>() { 61006 };
+                List<int> ColList = new List<int>() { 6100 };
                 Table t = Doc_NewTable(ColList);
 
                 t.Append(Doc_InfoTable_NewHeaderRow(new List<string>() {

@@ -6,8 +6,6 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace AppV_Manage.Analyzer;
 
-[Guid("3A1B12B3-1E1B-4768-8C5F-0FE99908FC92")]
-[LicenseProvider(typeof(RegistryLicenseProvider))]
 internal partial class Analyze_CreateWordDoc
 {
     /// <summary>

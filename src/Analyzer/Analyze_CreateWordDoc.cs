@@ -73,9 +73,6 @@ namespace AppV_Manage.Analyzer
                 mainPart.Document = new Document();
                 Body body = mainPart.Document.AppendChild(new Body());
                 Doc_AddHeaderPage(body, pkgitem.Name, true);
-                // The section properties go in right after the title page content, so they follow
-                // the title page in body order.
-                body.Append(sectionProperties2);
 
 
                 // Add Pages
@@ -116,9 +113,22 @@ namespace AppV_Manage.Analyzer
 
                 body.AppendChild(Doc_NewParagraph("LorroTiaNormal", "", false));
                 body.AppendChild(Doc_NewParagraph("LorroTiaNormalBold", "___ END OF REPORT ___", false));
+                // The body's section properties must be its last child; they give every page the
+                // footer, page size and margins.
+                body.Append(sectionProperties2);
                 // The document is saved explicitly before the using block disposes the package.
                 mainPart.Document.Save();
             }
+        }
+        /// <summary>
+        /// Fills the footer that every page shows: the package name, then the page number as a
+        /// PAGE field that Word updates when the document is opened.
+        /// </summary>
+        void GenerateFooterPartContent(FooterPart footerPart, PkgItem pkgitem)
+        {
+            Paragraph para = Doc_NewParagraph("LorroTiaNormal", "App-V Package Analysis: " + pkgitem.Name + "    Page ", false);
+            para.Append(new SimpleField(Doc_CreateRun("LorroTiaNormal", "1")) { Instruction = " PAGE " });
+            footerPart.Footer = new Footer(para);
         }
         /// <summary>
         /// Writes the title block, four empty spacer paragraphs and the package name. When

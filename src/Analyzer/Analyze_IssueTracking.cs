@@ -29,6 +29,20 @@ namespace AppV_Manage.Analyzer
 
     public class Analyze_IssueTracking
     {
+        /// <summary>
+        /// Names for the issue ids that analyzers raise by name; each value is the id of the
+        /// matching definition below.
+        /// </summary>
+        public static class Issue
+        {
+            public const int MALFORMED_FILE_ASSOCIATIONS = 5;
+            public const int BROWSER_EXTENSIONS_INTERNAL_DEFINITION_ONLY = 6;
+            public const int BROWSER_EXTENSIONS_EXTERNAL_PUBLISHED_BAD_WITHOUT_COMPLETE_INFO = 7;
+            public const int BROWSER_EXTENSIONS_OVERRIDES = 8;
+            public const int BROWSER_EXTENSIONS_DELETIONS = 9;
+            public const int ADUIT_PATH_ENV_CHANGES = 59;
+        }
+
         public List<int> IssuesList
         {
             get { return _IssuesList; }

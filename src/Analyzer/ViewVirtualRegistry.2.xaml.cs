@@ -353,7 +353,7 @@ namespace AppV_Manage.Analyzer
                                         case 7:
                                             typeimage.Source = this.ImageSourceValueString;
                                             rvType = REG_VALUETYPES.REG_MULTI_SZ.ToString();
-                                            string[] strary = rv.GetAsMultiString();
+                                            string[] strary = rv.GetAsMultiString().ToArray();
                                             // Each string of a multi-string value goes on its own
                                             // line in the grid cell.
                                             foreach (string s in strary)
@@ -480,7 +480,7 @@ namespace AppV_Manage.Analyzer
                                         case 7:
                                             typeimage.Source = this.ImageSourceValueString;
                                             rvType = REG_VALUETYPES.REG_MULTI_SZ.ToString();
-                                            string[] strary = rv.GetAsMultiString();
+                                            string[] strary = rv.GetAsMultiString().ToArray();
                                             foreach (string s in strary)
                                             {
                                                 rvValue += s + "\n";

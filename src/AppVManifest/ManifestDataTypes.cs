@@ -1,4 +1,3 @@
-using AppV_Manage.Utils;
 using System;
 using System.Collections.Generic;
 using System.Management.Automation;

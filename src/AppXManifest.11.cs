@@ -575,7 +575,7 @@ namespace AppV_Manage
                                                     }
                                                 case "DEFAULTICON":
                                                     {
-                                                        try { email.description = xE.ReadElementContentAsString(); }
+                                                        try { email.defaulticon = xE.ReadElementContentAsString(); }
                                                         catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.DefaultIcon ERR=" + ex.Message.ToString()); }
                                                         break;
                                                     }
@@ -725,7 +725,7 @@ namespace AppV_Manage
                                                     }
                                                 case "DEFAULTICON":
                                                     {
-                                                        try { browser.description = xE.ReadElementContentAsString(); }
+                                                        try { browser.defaulticon = xE.ReadElementContentAsString(); }
                                                         catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Browser.DefaultIcon ERR=" + ex.Message.ToString()); }
                                                         break;
                                                     }
