@@ -31,6 +31,7 @@ namespace AppV_Manage
 
         private void SetType(SelRepairTypes type)
         {
+            Type = type;
             switch (type)
             {
                 case SelRepairTypes.Extensions_Only:    SelRepair_TypeExt.IsChecked = true;
@@ -86,9 +87,18 @@ namespace AppV_Manage
 
         private void SelRepair_BExecute(object sender, RoutedEventArgs e)
         {
-            if (DG_SelRepair_PkgGroups.SelectedItems.Count != 0)
+            bool user = SelRepair_user.IsChecked == true;
+            bool global = SelRepair_global.IsChecked == true;
+            Scope = user ? (global ? SelRepairScopes.Both : SelRepairScopes.UserOnly) : (global ? SelRepairScopes.GlobalOnly : SelRepairScopes.None);
+
+            bool anyticked = false;
+            foreach (SelRepairItem i in RepairItems)
             {
-                foreach (SelRepairItem i in DG_SelRepair_PkgGroups.SelectedItems)
+                if (i.Selected) anyticked = true;
+            }
+            if (anyticked)
+            {
+                foreach (SelRepairItem i in RepairItems)
                 {
                     if (i.Selected)
                     {
@@ -171,7 +181,11 @@ namespace AppV_Manage
                         case SelRepairTypes.Data_Only: cmd1.Parameters.Add("UserState"); break;
                         case SelRepairTypes.Extensions_Only: cmd1.Parameters.Add("Extensions"); break;
                     }
-                    cmd = cmd1.CommandText + cmd1.Parameters.ToString();
+                    cmd = cmd1.CommandText;
+                    foreach (CommandParameter cp in cmd1.Parameters)
+                    {
+                        cmd += " -" + cp.Name + ((cp.Value != null) ? " " + cp.Value.ToString() : "");
+                    }
 
                     pipeline.Commands.Add(cmd1);
                     Command outcmd = new Command("Out-Default");
