@@ -96,8 +96,8 @@ namespace AppV_Manage
                     }
                     // Target and working directory go through path translation, but arguments are
                     // shown exactly as the manifest gives them.
-                    sctarget = StringTranslationClass.translatepaths(p, sc.target, true);
-                    scworkingdirectory = StringTranslationClass.translatepaths(p, scworkingdirectory, true);
+                    sctarget = MainWindow.StringTranslationClass.translatepaths(p, sc.target, true);
+                    scworkingdirectory = MainWindow.StringTranslationClass.translatepaths(p, scworkingdirectory, true);
                     _DbgAppShortcuts.Add(new AppDebugShortcut(scname, sctarget, scarg, sc.description, scworkingdirectory));
                 }
                 DbgApp_Cmd.Text = _DbgAppShortcuts[0].Target;

@@ -147,6 +147,7 @@ namespace AppV_Manage
         public bool rememberToDisableSession_USER_ClientVirtualServices = false;
         public bool rememberToDisableSession_USER_ClientVirtualCOM = false;
         public bool rememberToDisableSession_USER_ClientSubsystemController = false;
+        public bool rememberToDisableSession_USER_ClientSharedPerformance = false;
         public bool rememberToDisableSession_USER_DotNETRuntime = false;
         public bool rememberToDisableSession_USER_DotNETRuntimeRundown = false;
         public bool rememberToDisableSession_USER_DotNETRuntimePrivate = false;
@@ -2544,7 +2545,7 @@ namespace AppV_Manage
 
                 if (myTraceEventSession_USER.EnableProvider(ProviderName_SubSysSharedPerformance, TraceEventLevel.Verbose) == false)
                 {
-                    rememberToDisableSession_USER_ClientSubsystemController = true;
+                    rememberToDisableSession_USER_ClientSharedPerformance = true;
                 }
             }
             catch
@@ -3564,6 +3565,7 @@ namespace AppV_Manage
                      rememberToDisableSession_USER_ClientVirtualServices == true ||
                      rememberToDisableSession_USER_ClientVirtualCOM == true ||
                      rememberToDisableSession_USER_ClientSubsystemController == true ||
+                     rememberToDisableSession_USER_ClientSharedPerformance == true ||
                      rememberToDisableSession_USER_DotNETRuntime == true ||
                      rememberToDisableSession_USER_DotNETRuntimeRundown == true ||
                      rememberToDisableSession_USER_DotNETRuntimePrivate == true ||
@@ -3614,16 +3616,16 @@ namespace AppV_Manage
                         }
                         rememberToDisableSession_USER_ClientSubsystemController = false;
                     }
-                    if (rememberToDisableSession_USER_ClientSubsystemController == true)
+                    if (rememberToDisableSession_USER_ClientSharedPerformance == true)
                     {
                         try
                         {
-                            myTraceEventSession_USER.DisableProvider(ProviderName_SubSysCtrlr);
+                            myTraceEventSession_USER.DisableProvider(ProviderName_SubSysSharedPerformance);
                         }
                         catch
                         {
                         }
-                        rememberToDisableSession_USER_ClientSubsystemController = false;
+                        rememberToDisableSession_USER_ClientSharedPerformance = false;
                     }
                     if (rememberToDisableSession_USER_DotNETRuntime == true)
                     {
@@ -3653,7 +3655,7 @@ namespace AppV_Manage
                     {
                         try
                         {
-                            myTraceEventSession_USER.DisableProvider(ProviderGUID_DotNetRuntimePrivate);
+                            myTraceEventSession_USER.DisableProvider(new Guid(ProviderGUID_DotNetRuntimePrivate));
                         }
                         catch
                         {

@@ -74,11 +74,7 @@ namespace AppV_Manage.GP
         public static readonly DependencyProperty BgColorProperty = DependencyProperty.RegisterAttached("BgColor", 
             typeof(Color), typeof(GanttTaskItem), new FrameworkPropertyMetadata(Color.FromRgb(128,255,255), 
             FrameworkPropertyMetadataOptions.AffectsRender));
-        /// <summary>
-        /// The value parameter is a DateTime but the property is registered as Color, so SetValue
-        /// rejects it with an ArgumentException.
-        /// </summary>
-        public static void SetBgColor(DependencyObject obj, DateTime value)
+        public static void SetBgColor(DependencyObject obj, Color value)
         {
             obj.SetValue(BgColorProperty, value);
         }

@@ -7,6 +7,7 @@ namespace AppV_Manage.GP
         /// </summary>
         VirtualEnvironment = 0,
         VirtualProcess,
-        RegularProcess
+        RegularProcess,
+        None
     }
 }
