@@ -114,6 +114,119 @@ namespace AppV_Manage
         }
 
         //---------------------------------------------------------------------
+        private void ShowDetailExtFileTypeAssociations(TreeViewItem tviFtas, List<AppVManifest.FileTypeAssociation> ftaList)
+        {
+            // Each association has its own try, so one bad entry does not stop the rest. Under it
+            // the extension's and the ProgId's fields are listed when present.
+            foreach (AppVManifest.FileTypeAssociation fta in ftaList)
+            {
+                try
+                {
+                    TreeViewItem tviFta = CreateTVI("FileTypeAssociation:");
+                    tviFtas.Items.Add(tviFta);
+
+                    TreeViewItem tviExtension = CreateTVI("FileExtension:");
+                    tviFta.Items.Add(tviExtension);
+                    if (fta.fileextension.name != null)
+                    { try { tviExtension.Items.Add(CreateTVI("Name: " + fta.fileextension.name)); } catch { } }
+                    if (fta.fileextension.progrid != null)
+                    { try { tviExtension.Items.Add(CreateTVI("ProgId: " + fta.fileextension.progrid)); } catch { } }
+                    if (fta.fileextension.mimeassociation != null)
+                    { try { tviExtension.Items.Add(CreateTVI("MimeAssociation: " + fta.fileextension.mimeassociation)); } catch { } }
+                    if (fta.fileextension.contenttype != null)
+                    { try { tviExtension.Items.Add(CreateTVI("ContentType: " + fta.fileextension.contenttype)); } catch { } }
+                    if (fta.fileextension.perceivedtype != null)
+                    { try { tviExtension.Items.Add(CreateTVI("PerceivedType: " + fta.fileextension.perceivedtype)); } catch { } }
+                    if (fta.fileextension.previewHandler.classid != null)
+                    { try { tviExtension.Items.Add(CreateTVI("PreviewHandler ClassId: " + fta.fileextension.previewHandler.classid)); } catch { } }
+                    if (fta.fileextension.openwithProgId.progid != null)
+                    { try { tviExtension.Items.Add(CreateTVI("OpenWithProgIds: " + fta.fileextension.openwithProgId.progid)); } catch { } }
+                    if (fta.shellnew != null && fta.shellnew.NullFile != null)
+                    { try { tviExtension.Items.Add(CreateTVI("ShellNew NullFile: " + fta.shellnew.NullFile)); } catch { } }
+
+                    TreeViewItem tviProgId = CreateTVI("ProgId:");
+                    tviFta.Items.Add(tviProgId);
+                    if (fta.progid.name != null)
+                    { try { tviProgId.Items.Add(CreateTVI("Name: " + fta.progid.name)); } catch { } }
+                    if (fta.progid.description != null)
+                    { try { tviProgId.Items.Add(CreateTVI("Description: " + fta.progid.description)); } catch { } }
+                    if (fta.progid.friendlytypename != null)
+                    { try { tviProgId.Items.Add(CreateTVI("Friendly Type Name: " + fta.progid.friendlytypename)); } catch { } }
+                    if (fta.progid.infotip != null)
+                    { try { tviProgId.Items.Add(CreateTVI("InfoTip: " + fta.progid.infotip)); } catch { } }
+                    if (fta.progid.editflags != null)
+                    { try { tviProgId.Items.Add(CreateTVI("EditFlags: " + fta.progid.editflags)); } catch { } }
+                    if (fta.progid.browserflags != null)
+                    { try { tviProgId.Items.Add(CreateTVI("BrowserFlags: " + fta.progid.browserflags)); } catch { } }
+                    if (fta.progid.defaulticon != null)
+                    { try { tviProgId.Items.Add(CreateTVI("Default Icon: " + fta.progid.defaulticon)); } catch { } }
+                    if (fta.progid.currentversionprogid != null)
+                    { try { tviProgId.Items.Add(CreateTVI("CurrentVersion ProgId: " + fta.progid.currentversionprogid)); } catch { } }
+                    if (fta.progid.appusermodelid != null)
+                    { try { tviProgId.Items.Add(CreateTVI("App User Model ID: " + fta.progid.appusermodelid)); } catch { } }
+                    if (fta.progidshellnew != null && fta.progidshellnew.NullFile != null)
+                    { try { tviProgId.Items.Add(CreateTVI("ShellNew NullFile: " + fta.progidshellnew.NullFile)); } catch { } }
+                    // A null holder means the ProgId has no shell commands.
+                    if (fta.progid.shellcommandsHolder != null)
+                    {
+                        TreeViewItem tviShellCommands = CreateTVI("Shell Commands:");
+                        tviProgId.Items.Add(tviShellCommands);
+                        if (fta.progid.shellcommandsHolder.DefaultCommand != null)
+                        { try { tviShellCommands.Items.Add(CreateTVI("Default Command: " + fta.progid.shellcommandsHolder.DefaultCommand)); } catch { } }
+                        if (fta.progid.shellcommandsHolder.shellcommands != null)
+                        {
+                            ShowDetailShellCommandsFtaUrlStyleInTree(tviShellCommands, fta.progid.shellcommandsHolder.shellcommands);
+                        }
+                    }
+                }
+                catch { }
+            }
+        }
+
+        //---------------------------------------------------------------------
+        private void ShowDetailExtUrlProtocols(TreeViewItem tviUrls, List<AppVManifest.UrlProtocol> urlList)
+        {
+            // One node per protocol, named after it, with the present fields and shell commands of
+            // its application protocol beneath.
+            foreach (AppVManifest.UrlProtocol url in urlList)
+            {
+                try
+                {
+                    TreeViewItem tviUrl = CreateTVI("URL Protocol: " + url.name);
+                    tviUrls.Items.Add(tviUrl);
+                    if (url.applicationurlprotocol.description != null)
+                    { try { tviUrl.Items.Add(CreateTVI("Description: " + url.applicationurlprotocol.description)); } catch { } }
+                    if (url.applicationurlprotocol.friendlytypename != null)
+                    { try { tviUrl.Items.Add(CreateTVI("Friendly Type Name: " + url.applicationurlprotocol.friendlytypename)); } catch { } }
+                    if (url.applicationurlprotocol.defaulticon != null)
+                    { try { tviUrl.Items.Add(CreateTVI("Default Icon: " + url.applicationurlprotocol.defaulticon)); } catch { } }
+                    if (url.applicationurlprotocol.editflags != null)
+                    { try { tviUrl.Items.Add(CreateTVI("EditFlags: " + url.applicationurlprotocol.editflags)); } catch { } }
+                    if (url.applicationurlprotocol.shellfolder != null)
+                    { try { tviUrl.Items.Add(CreateTVI("ShellFolder: " + url.applicationurlprotocol.shellfolder)); } catch { } }
+                    if (url.applicationurlprotocol.sourcefilter != null)
+                    { try { tviUrl.Items.Add(CreateTVI("Source Filter: " + url.applicationurlprotocol.sourcefilter)); } catch { } }
+                    if (url.applicationurlprotocol.appusermodelid != null)
+                    { try { tviUrl.Items.Add(CreateTVI("App User Model ID: " + url.applicationurlprotocol.appusermodelid)); } catch { } }
+                    if (url.applicationurlprotocol.useoriginalurlencoding != null)
+                    { try { tviUrl.Items.Add(CreateTVI("UseOriginalUrlEncoding: " + url.applicationurlprotocol.useoriginalurlencoding)); } catch { } }
+                    if (url.applicationurlprotocol.shellcommandsHolder != null)
+                    {
+                        TreeViewItem tviShellCommands = CreateTVI("Shell Commands:");
+                        tviUrl.Items.Add(tviShellCommands);
+                        if (url.applicationurlprotocol.shellcommandsHolder.DefaultCommand != null)
+                        { try { tviShellCommands.Items.Add(CreateTVI("Default Command: " + url.applicationurlprotocol.shellcommandsHolder.DefaultCommand)); } catch { } }
+                        if (url.applicationurlprotocol.shellcommandsHolder.shellcommands != null)
+                        {
+                            ShowDetailShellCommandsFtaUrlStyleInTree(tviShellCommands, url.applicationurlprotocol.shellcommandsHolder.shellcommands);
+                        }
+                    }
+                }
+                catch { }
+            }
+        }
+
+        //---------------------------------------------------------------------
         private void ShowDetailUserScriptsInTree(TreeViewItem tviUserScripts, AppVManifest.UserScriptsElement us)
         {
             // Each user-script event that is present becomes its own node under the user scripts.

@@ -25,9 +25,6 @@ using Microsoft.Diagnostics.Tracing.Parsers; //part of TraceEvent.dll
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using Depends4Net;                  //Depends4Net.dll
-using DocumentFormat.OpenXml;               //For Table Tab and Excel
-using DocumentFormat.OpenXml.Packaging;     //For Table Tab and Excel
-using DocumentFormat.OpenXml.Spreadsheet;   //For Table Tab and Excel
 
 namespace AppV_Manage
 {
@@ -289,13 +286,19 @@ namespace AppV_Manage
                 {
                     theResult = false;
                 }
+                else
+                {
+                    // The unpublish action picks -Global from this flag, so it is cleared before
+                    // the per-user unpublish below.
+                    pkgi.IsPublishedGlobally = false;
+                }
             }
             if (theResult && pkgi.IsPublishedToUser)
             {
                 Packages_ActionStatusLabel.Content = "Unpublishing Package from user...";
                 System.Windows.Forms.Application.DoEvents();
                 // The same unpublish action is used for both the global and the per-user case; the
-                // flags only decide whether it runs.
+                // IsPublishedGlobally flag decides which scope it targets.
                 if (!UNC_BUnPublish_Action(pkgi))
                 {
                     theResult = false;
@@ -918,6 +921,10 @@ namespace AppV_Manage
             if (BGPkgRdr_BackgroundWorker == null)
             {
                 BGPkgRdr_BackgroundWorker = new BackgroundWorker();
+                // Only DoWork is detached when a read completes, so the progress and completion
+                // handlers are attached once, with the worker.
+                BGPkgRdr_BackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(BGPkgRdr_ProgressChanged);
+                BGPkgRdr_BackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(BGPkgRdr_RunWorkerCompleted);
             }
             else if (BGPkgRdr_BackgroundWorker.IsBusy)
             {
@@ -962,8 +969,6 @@ namespace AppV_Manage
             BGPkgRdr_BackgroundWorker.WorkerSupportsCancellation = false;
             BGPkgRdr_BackgroundWorker.WorkerReportsProgress = true;
             BGPkgRdr_BackgroundWorker.DoWork += new DoWorkEventHandler(BGPkgRdr_DoWork);
-            BGPkgRdr_BackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(BGPkgRdr_ProgressChanged);
-            BGPkgRdr_BackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(BGPkgRdr_RunWorkerCompleted);
             // DoWork runs off the UI thread; progress and completion come back through the
             // ProgressChanged and RunWorkerCompleted handlers.
             BGPkgRdr_BackgroundWorker.RunWorkerAsync();

@@ -15,7 +15,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Tim.ICSharpCode.SharpZipLib.Zip;
 using System.Xml;
 
 namespace AppV_Manage
@@ -361,6 +360,22 @@ namespace AppV_Manage
             catch { }
 
             return false;
+        }
+
+        /// <summary>
+        /// Debug levels of the publishing actions: errors at 1, requests and results at 8, and UI
+        /// tracing at 9, as the other handlers log them.
+        /// </summary>
+        private const int PsLogError = 1;
+        private const int PsLogInfo = 8;
+        private const int PsLogUIDebug = 9;
+
+        /// <summary>
+        /// Debug level of the anti-virus scan messages, cast to int for DumpToTextLog.
+        /// </summary>
+        private enum bitmask_logtype
+        {
+            operational = 5
         }
 
         public static void DumpToTextLog(int DebugLevel, string msg)

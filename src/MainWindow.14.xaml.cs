@@ -16,7 +16,6 @@ using Gat.Controls;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
-using Tim.ICSharpCode.SharpZipLib.Zip;
 
 namespace AppV_Manage;
 
@@ -33,14 +32,14 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Same layout rule as LUID: keep this field order and these Int32 sizes unless every user of
-    /// the struct changes with them.
+    /// Same layout rule as LUID: the fields follow the Win32 TOKEN_PRIVILEGES layout with its one
+    /// LUID_AND_ATTRIBUTES entry (count first, then the LUID and its attributes).
     /// </summary>
     public struct TOKEN_PRIVILEGES
     {
+        public Int32 PrivilegeCount;
         public LUID Luid;
         public Int32 Attributes;
-        public Int32 PrivilegeCount;
     }
 
     public static bool R_UseNewGroupFeatures = true;

@@ -453,7 +453,7 @@ namespace AppV_Manage
 
         private void EV_Refresh_Button_Click(object sender, RoutedEventArgs e)
         {
-            UNC_Refresh_Button.IsEnabled = false;   //for hit 9/18/19
+            EV_Refresh_Button.IsEnabled = false;   //for hit 9/18/19
 
             GetEventsInBackground();
         }
@@ -499,8 +499,15 @@ namespace AppV_Manage
 
             //https://sensepost.com/blog/2010/process-creation-insights-and-runas-t/
 
+            // The runas verb only works through the shell, which cannot redirect the output, so
+            // an elevated run reports its exit code instead.
             if (IsUserAnAdmin == false)
+            {
                 pi.Verb = "runas";
+                pi.UseShellExecute = true;
+                pi.RedirectStandardOutput = false;
+                pi.RedirectStandardError = false;
+            }
 
             Process p = new Process();
             p.StartInfo = pi;
@@ -510,13 +517,22 @@ namespace AppV_Manage
             {
                 p.Start();
 
-                StreamReader error_reader = p.StandardOutput;
-                StreamReader stderr_reader = p.StandardError;
+                if (pi.UseShellExecute)
+                {
+                    p.WaitForExit();
+                    if (p.ExitCode != 0)
+                        st_outpt = "Exit code " + p.ExitCode.ToString();
+                }
+                else
+                {
+                    StreamReader error_reader = p.StandardOutput;
+                    StreamReader stderr_reader = p.StandardError;
 
-                p.WaitForExit();
+                    p.WaitForExit();
 
-                st_outpt = stderr_reader.ReadToEnd();
-                st_outpt += error_reader.ReadToEnd();
+                    st_outpt = stderr_reader.ReadToEnd();
+                    st_outpt += error_reader.ReadToEnd();
+                }
                 if (st_outpt.Length == 0)
                     st_outpt = "OK";
 
@@ -585,8 +601,15 @@ namespace AppV_Manage
 
             //https://sensepost.com/blog/2010/process-creation-insights-and-runas-t/
 
+            // The runas verb only works through the shell, which cannot redirect the output, so
+            // an elevated run reports its exit code instead.
             if (IsUserAnAdmin == false)
+            {
                 pi.Verb = "runas";
+                pi.UseShellExecute = true;
+                pi.RedirectStandardOutput = false;
+                pi.RedirectStandardError = false;
+            }
 
             Process p = new Process();
             p.StartInfo = pi;
@@ -596,14 +619,23 @@ namespace AppV_Manage
             {
                 p.Start();
 
-                StreamReader error_reader = p.StandardOutput;
-                StreamReader stderr_reader = p.StandardError;
+                if (pi.UseShellExecute)
+                {
+                    p.WaitForExit();
+                    if (p.ExitCode != 0)
+                        st_errout = "Exit code " + p.ExitCode.ToString();
+                }
+                else
+                {
+                    StreamReader error_reader = p.StandardOutput;
+                    StreamReader stderr_reader = p.StandardError;
 
-                p.WaitForExit();
+                    p.WaitForExit();
 
 
-                st_errout = stderr_reader.ReadToEnd();
-                st_errout += error_reader.ReadToEnd();
+                    st_errout = stderr_reader.ReadToEnd();
+                    st_errout += error_reader.ReadToEnd();
+                }
                 if (st_errout.Length == 0)
                     st_errout = "OK";
 
@@ -960,6 +992,47 @@ namespace AppV_Manage
 
 
 
+        /// <summary>
+        /// Starts the bglaunch handed over by LaunchInternalCmd through the shell, in its working
+        /// folder when one is given, and elevated when that is asked for and the user is not an
+        /// admin.
+        /// </summary>
+        private void BGLauncher_DoWork(object sender, DoWorkEventArgs e)
+        {
+            bglaunch relaunch = e.Argument as bglaunch;
+            if (relaunch == null)
+            {
+                return;
+            }
+            try
+            {
+                // The target comes quoted for Start-AppvVirtualProcess; the shell wants the bare
+                // path.
+                ProcessStartInfo info = new ProcessStartInfo(relaunch.Cmd.Trim('"'), relaunch.Args);
+                info.UseShellExecute = true;
+                if (relaunch.WorkingDirectory != null && relaunch.WorkingDirectory.Length > 0)
+                {
+                    info.WorkingDirectory = relaunch.WorkingDirectory;
+                }
+                if (relaunch.RequiresElevation && IsUserAnAdmin == false)
+                {
+                    info.Verb = "runas";
+                }
+                DumpToTextLog(db_EventLevel.LOGOUT_PSCMDSTR, "Launching " + info.FileName + " " + info.Arguments);
+                Process p = Process.Start(info);
+                if (p != null)
+                {
+                    p.Dispose();
+                }
+            }
+            catch (Exception ex)
+            {
+                DumpToTextLog(db_EventLevel.ERROR_IN_HANDLER, "ERROR in BGLauncher: " + ex.Message);
+            }
+        }
+
+
+
         // this comes in form of Start-AppvVirtualProcess -FilePath "\"C:\Program Files\7-Zip\7zFM.exe\"", and can have args
         // as well as this one shot version Start-AppvVirtualProcess
 
@@ -1083,13 +1156,16 @@ namespace AppV_Manage
                 {
                     string psremoteargs =
                         "-ExecutionPolicy Bypass -NoLogo -NonInteractive -NoProfile -WindowStyle Hidden ";
+                    // The script has quotes and line breaks, so it goes to powershell.exe encoded
+                    // (UTF-16LE, base64), with the module import, when needed, ahead of it.
+                    string psremotescript = pscmdstr;
                     if (R_RequirePSImport == true)
                     {
                         string chk = PSImportString();
                         if (chk.Length > 0)
-                            psremoteargs = psremoteargs + " -File " + chk + " ";
+                            psremotescript = "Import-Module " + chk + "\r\n" + psremotescript;
                     }
-                    psremoteargs = psremoteargs + " -Command { " + pscmdstr + " }";
+                    psremoteargs = psremoteargs + " -EncodedCommand " + Convert.ToBase64String(System.Text.Encoding.Unicode.GetBytes(psremotescript));
 
 
                     try
@@ -1333,9 +1409,53 @@ namespace AppV_Manage
 
 
 
-        // in MainUIA.cs
+        /// <summary>
+        /// Walks the windows under root (the desktop when root is zero), starting after current,
+        /// and reports true for the first whose title holds one of the error strings and none of
+        /// the exclusion strings. Both lists are kept upper-cased, so the title is upper-cased too.
+        /// </summary>
+        private bool ProcessWindow(IntPtr root, IntPtr current)
+        {
+            IntPtr hWnd = FindWindowEx(root, current, null, null);
+            while (hWnd != IntPtr.Zero)
+            {
+                int titleLength = (int)SendMessage(hWnd, WM_GETTEXTLENGTH, IntPtr.Zero, null);
+                if (titleLength > 0)
+                {
+                    System.Text.StringBuilder title = new System.Text.StringBuilder(titleLength + 1);
+                    SendMessage(hWnd, WM_GETTEXT, (IntPtr)title.Capacity, title);
+                    string upperTitle = title.ToString().ToUpper();
 
-
+                    bool isErrorWindow = false;
+                    foreach (string errorString in R_WindowParse_ErrorStrings)
+                    {
+                        if (upperTitle.Contains(errorString))
+                        {
+                            isErrorWindow = true;
+                            break;
+                        }
+                    }
+                    if (isErrorWindow)
+                    {
+                        foreach (string exclusionString in R_WindowParse_ExclusionStrings)
+                        {
+                            if (upperTitle.Contains(exclusionString))
+                            {
+                                isErrorWindow = false;
+                                break;
+                            }
+                        }
+                    }
+                    if (isErrorWindow)
+                    {
+                        DumpToTextLog(db_EventLevel.ERROR_IN_HANDLER, "Error window found: " + title.ToString());
+                        return true;
+                    }
+                }
+                hWnd = FindWindowEx(root, hWnd, null, null);
+            }
+            return false;
+        }
 
         #endregion Exe Launchers - Native Apps - Exe launch settings and DebugApp settings
 

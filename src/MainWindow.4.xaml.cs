@@ -36,6 +36,62 @@ namespace AppV_Manage
             }
         }
 
+        private void Config_SimpleUI_CB_PubUser_Checked(object sender, RoutedEventArgs e)
+        {
+            if ((sender as CheckBox).IsChecked == true)
+            {
+                // if USER is true, then USER WITH CONFIG and GLOBAL should be false
+                Config_SimpleUI_CB_PubUserWCfg.IsChecked = false;
+
+                Config_SimpleUI_CB_PubGlobal.IsChecked = false;
+            }
+        }
+
+        private void Config_SimpleUI_CB_PubUserWCfg_Checked(object sender, RoutedEventArgs e)
+        {
+            if ((sender as CheckBox).IsChecked == true)
+            {
+                // if USER WITH CONFIG is true, then USER and GLOBAL should be false
+                Config_SimpleUI_CB_PubUser.IsChecked = false;
+
+                Config_SimpleUI_CB_PubGlobal.IsChecked = false;
+            }
+        }
+
+        private void Config_SimpleUI_CB_Add_Checked(object sender, RoutedEventArgs e)
+        {
+            if ((sender as CheckBox).IsChecked == true)
+            {
+                // if ADD (no config) is true, then ADD WITH CONFIG should be false
+                Config_SimpleUI_CB_AddWCfg.IsChecked = false;
+            }
+        }
+
+        private void Config_SimpleUI_CB_AddWCfg_Checked(object sender, RoutedEventArgs e)
+        {
+            if ((sender as CheckBox).IsChecked == true)
+            {
+                // if ADD WITH CONFIG is true, then ADD (no config) should be false
+                Config_SimpleUI_CB_Add.IsChecked = false;
+            }
+        }
+
+        /// <summary>
+        /// Wired to both Checked and Unchecked. The simple-button options only apply while the
+        /// advanced UI is off, so they are shown only then.
+        /// </summary>
+        private void Config_UseAdvancedUICheck_Checked(object sender, RoutedEventArgs e)
+        {
+            if ((sender as CheckBox).IsChecked == true)
+            {
+                Config_SimpleOptions.Visibility = Visibility.Collapsed;
+            }
+            else
+            {
+                Config_SimpleOptions.Visibility = Visibility.Visible;
+            }
+        }
+
         private void Config_SimpleUI_CB_Mount_Checked(object sender, RoutedEventArgs e)
         {
 
@@ -510,6 +566,281 @@ namespace AppV_Manage
             return false;
         }
 
+        /// <summary>
+        /// Reads this machine's App-V client and OS details: the client version and folder (the
+        /// in-box client of Windows 10 and later lives in System32, an older client names both
+        /// under its registry key), the OS version as "major.minor.build" (so "10.0.x" from
+        /// Windows 10 on), its release and architecture, whether a restart is pending, and then
+        /// whether the client is enabled.
+        /// </summary>
+        private void Check4ClientInfo()
+        {
+            try
+            {
+                RegistryKey rkOS = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", false);
+                if (rkOS != null)
+                {
+                    ClientOSType = Convert.ToString(rkOS.GetValue("ProductName"));
+                    // From Windows 10 on, CurrentVersion stays "6.3" and the real numbers are kept
+                    // in their own values.
+                    object osMajor = rkOS.GetValue("CurrentMajorVersionNumber");
+                    if (osMajor != null)
+                    {
+                        ClientOSVersion = Convert.ToString(osMajor) + "." + Convert.ToString(rkOS.GetValue("CurrentMinorVersionNumber"));
+                    }
+                    else
+                    {
+                        ClientOSVersion = Convert.ToString(rkOS.GetValue("CurrentVersion"));
+                    }
+                    ClientOSVersion += "." + Convert.ToString(rkOS.GetValue("CurrentBuildNumber"));
+                    ClientOSRelease = Convert.ToString(rkOS.GetValue("DisplayVersion"));
+                    if (ClientOSRelease.Length == 0)
+                    {
+                        ClientOSRelease = Convert.ToString(rkOS.GetValue("ReleaseId"));
+                    }
+                    rkOS.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                DumpToTextLog(1, "ERROR reading OS version: " + ex.Message);
+            }
+            if (Environment.Is64BitOperatingSystem)
+            {
+                ClientArch = "x64";
+            }
+            else
+            {
+                ClientArch = "x86";
+            }
+
+            try
+            {
+                string inboxClient = Environment.SystemDirectory + "\\AppVClient.exe";
+                if (File.Exists(inboxClient))
+                {
+                    ClientInstallPath = Environment.SystemDirectory;
+                    AppVClientVersion = FileVersionInfo.GetVersionInfo(inboxClient).ProductVersion;
+                }
+                else
+                {
+                    RegistryKey rkClient = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\AppV\Client", false);
+                    if (rkClient != null)
+                    {
+                        ClientInstallPath = Convert.ToString(rkClient.GetValue("InstallPath")).TrimEnd('\\');
+                        AppVClientVersion = Convert.ToString(rkClient.GetValue("Version"));
+                        rkClient.Close();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                DumpToTextLog(1, "ERROR reading App-V Client info: " + ex.Message);
+            }
+            DumpToTextLog(5, "Client " + AppVClientVersion + " in " + ClientInstallPath + " on " + ClientOSType + " " + ClientOSVersion + " " + ClientOSRelease + " " + ClientArch);
+
+            // Windows marks a pending restart under these keys (servicing and updates).
+            ClientNeedsReboot = "False";
+            try
+            {
+                if (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Component Based Servicing\RebootPending", false) != null ||
+                    Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\RebootRequired", false) != null)
+                {
+                    ClientNeedsReboot = "True";
+                }
+            }
+            catch { }
+
+            CheckIfClientEnabled();
+        }
+
+        /// <summary>
+        /// The client counts as enabled unless its service is set to Disabled, which is how the
+        /// in-box client ships until Enable-AppV runs. Only that client can be enabled from here,
+        /// so only it gets the Client_NeedEnable button.
+        /// </summary>
+        private void CheckIfClientEnabled()
+        {
+            bool enabled = false;
+            try
+            {
+                RegistryKey rkSvc = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\AppVClient", false);
+                if (rkSvc != null)
+                {
+                    // A Start value of 4 is SERVICE_DISABLED.
+                    enabled = (Convert.ToInt32(rkSvc.GetValue("Start")) != 4);
+                    rkSvc.Close();
+                }
+            }
+            catch { }
+            ClientEnabled = enabled.ToString();
+
+            if (!enabled && ClientOSVersion.StartsWith("10") && ClientInstallPath.ToUpper().Equals(Environment.SystemDirectory.ToUpper()))
+            {
+                Client_NeedEnable.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                Client_NeedEnable.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        /// <summary>
+        /// Loads the tab's controls from the current settings, so Cancel also throws away any
+        /// edits. The Add box and the three publish boxes are the inverse of what
+        /// Config_ApplyBt_Click reads back.
+        /// </summary>
+        private void InitTabConfiguration()
+        {
+            Config_SourceTb.Text = R_UNC;
+            Config_DebugLevelText.Text = R_DebugLogLevel.ToString();
+            Config_FolderParseLevelText.Text = R_FolderParseLevel.ToString();
+            // DumpToTextLog writes AppV_Manage.log to the current directory.
+            Program_Path.Text = Directory.GetCurrentDirectory();
+            Config_UseNewGroupFeaturesCheck.IsChecked = R_UseNewGroupFeatures;
+            Config_SetExecutionPolicyCheck.IsChecked = R_RequirePSImport;
+            Config_UseAdvancedUICheck.IsChecked = R_UseAdvancedUI;
+
+            Config_SimpleUI_CB_Add.IsChecked = !R_SimpleUI_Add_UseCfg;
+            Config_SimpleUI_CB_AddWCfg.IsChecked = R_SimpleUI_Add_UseCfg;
+            Config_SimpleUI_CB_PubUser.IsChecked = !R_SimpleUI_Pub_Global && !R_SimpleUI_Pub_UserCfg;
+            Config_SimpleUI_CB_PubUserWCfg.IsChecked = !R_SimpleUI_Pub_Global && R_SimpleUI_Pub_UserCfg;
+            Config_SimpleUI_CB_PubGlobal.IsChecked = R_SimpleUI_Pub_Global;
+            Config_SimpleUI_CB_Mount.IsChecked = R_SimpleUI_Mount;
+            Config_SimpleUI_CB_AVScan.IsChecked = R_SimpleUI_PerformAVScan;
+            Config_SimpleUI_CB_CIScan.IsChecked = R_SimpleUI_PerformCIScan;
+            Config_SimpleUI_CB_AnalyzeScan.IsChecked = R_SImpleUI_PerformAnalyze;
+
+            // The combo items follow the enums' declared order, so a setting's enum value is its
+            // index. A setting that names no member gets the same default as Apply.
+            try
+            {
+                CIAuditDenyCB.SelectedIndex = (int)(CodeIntegrityModes)Enum.Parse(typeof(CodeIntegrityModes), R_CIPolicyDenyAudit);
+            }
+            catch
+            {
+                CIAuditDenyCB.SelectedIndex = (int)CodeIntegrityModes.None;
+            }
+            try
+            {
+                CIPrimaryCB.SelectedIndex = (int)(CodeIntegrityLevels)Enum.Parse(typeof(CodeIntegrityLevels), R_CIPolicyPrimaryLevel);
+            }
+            catch
+            {
+                CIPrimaryCB.SelectedIndex = (int)CodeIntegrityLevels.FilePublisher;
+            }
+            try
+            {
+                CIFallbackCB.SelectedIndex = (int)(CodeIntegrityLevels)Enum.Parse(typeof(CodeIntegrityLevels), R_CIPolicyFallbackLevel);
+            }
+            catch
+            {
+                CIFallbackCB.SelectedIndex = (int)CodeIntegrityLevels.Hash;
+            }
+
+            Config_Version.Text = "AppV_Manage Version " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+
+            UpdateTabConfiguration();
+        }
+
+        /// <summary>
+        /// Blanks the client state shown on the tab; with refresh the enabled state is read again
+        /// and shown.
+        /// </summary>
+        private void ClearTabConfiguration(bool refresh)
+        {
+            Client_Version.Text = "";
+            Client_EnabledV.Text = "";
+            Client_NeedsReboot.Text = "";
+
+            if (refresh)
+            {
+                CheckIfClientEnabled();
+                UpdateTabConfiguration();
+            }
+        }
+
+        /// <summary>
+        /// Shows the client state, the located editors and scanner, and which of the versions
+        /// offered by the vendor site are newer than this one. Runs again when the version check
+        /// finishes, even if it failed and the versions are still empty.
+        /// </summary>
+        private void UpdateTabConfiguration()
+        {
+            Client_Version.Text = "App-V Client " + AppVClientVersion + " on " + ClientOSType + " " + ClientOSVersion + " " + ClientOSRelease + " (" + ClientArch + ")";
+            Client_EnabledV.Text = ClientEnabled;
+            if (ClientNeedsReboot.Equals("True"))
+            {
+                Client_NeedsReboot.Text = "A restart of Windows is pending.";
+            }
+            else
+            {
+                Client_NeedsReboot.Text = "";
+            }
+
+            if (R_TMEdit_Exe.Length > 0)
+            {
+                TMEdit_Version.Text = "TMEdit: " + R_TMEdit_Version;
+            }
+            else
+            {
+                TMEdit_Version.Text = "TMEdit: not found";
+            }
+            if (File.Exists(R_Ace_Exe))
+            {
+                ACE_Version.Text = "ACE: " + R_Ace_Version;
+            }
+            else
+            {
+                ACE_Version.Text = "ACE: not found";
+            }
+
+            // Same order as LocateAntiVirus, where the first product found is the one used.
+            string avName = "none found";
+            if (R_HaveFEP) { avName = "Microsoft Antimalware (" + R_FEP_Exe + ")"; }
+            else if (R_HaveMcAfeeAV_NonEnterprise) { avName = "McAfee VirusScan"; }
+            else if (R_HaveMcAfeeAV_Enterprise) { avName = "McAfee VirusScan Enterprise"; }
+            else if (R_HaveSymantecAV_Enterprise) { avName = "Symantec Endpoint Protection"; }
+            else if (R_HaveAvastAV_Professional) { avName = "Avast Professional"; }
+            else if (R_HaveAvastAV_Free) { avName = "Avast Free"; }
+            else if (R_HaveKasperskyAV_Internet) { avName = "Kaspersky Internet Security"; }
+            else if (R_HaveKasperskyAV_Pure) { avName = "Kaspersky PURE"; }
+            else if (R_HaveKasperskyAV_Kes) { avName = "Kaspersky Endpoint Security"; }
+            else if (R_HaveTrendAV_WFB) { avName = "Trend Micro Worry-Free Business Security"; }
+            else if (R_HaveTrendAV_OfficeScan) { avName = "Trend Micro OfficeScan"; }
+            else if (R_HaveDefender) { avName = "Windows Defender"; }
+            AV_Used.Text = "AntiVirus: " + avName;
+
+            Version thisVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+            NewerVersionAvailable = false;
+            VersionProdAvail.Visibility = Visibility.Collapsed;
+            VersionPreProdAvail.Visibility = Visibility.Collapsed;
+            if (StringIsNewerVersion(AVM_ProductionAvailVersion, thisVersion))
+            {
+                NewerVersionAvailable = true;
+                VersionProdAvail.Content = "Download Release " + AVM_ProductionAvailVersion;
+                VersionProdAvail.Visibility = Visibility.Visible;
+            }
+            if (StringIsNewerVersion(AVM_PreProductionAvailVersion, thisVersion))
+            {
+                NewerVersionAvailable = true;
+                VersionPreProdAvail.Content = "Download Pre-Release " + AVM_PreProductionAvailVersion;
+                VersionPreProdAvail.Visibility = Visibility.Visible;
+            }
+            if (NewerVersionAvailable)
+            {
+                VersionIsUpToDate.Text = "A newer version is available.";
+            }
+            else if (!string.IsNullOrEmpty(AVM_ProductionAvailVersion))
+            {
+                VersionIsUpToDate.Text = "This version is up to date.";
+            }
+            else
+            {
+                VersionIsUpToDate.Text = "";
+            }
+        }
+
 
         public ObservableCollection<ConnectionGroupItem> ConnectionGroupCollection
         {
@@ -561,7 +892,7 @@ namespace AppV_Manage
             if (rememberIdx >= 0)
             {
                 DG_ConnectionGroups.SelectedIndex = rememberIdx;
-                DG_ConnectionGroups.SelectedItem = rememberIdx;
+                DG_ConnectionGroups.SelectedItem = DG_ConnectionGroups.Items[rememberIdx];
                 DG_ConnectionGroups.ScrollIntoView(DG_ConnectionGroups.Items[rememberIdx]);
                 DG_ConnectionGroups.UpdateLayout();
             }

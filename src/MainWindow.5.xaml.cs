@@ -563,7 +563,7 @@ namespace AppV_Manage
                     // The same dialog serves edit and create. The index passed to InitData selects
                     // the group to edit; -1, in Groups_WantNew_Button_Click, means a new group.
                     NewConnGroup MyNewConnGroup = new NewConnGroup(true);
-                    MyNewConnGroup.InitData(ConnectionGroupCollection, ClientPkgCollection, i);
+                    MyNewConnGroup.InitData(ConnectionGroupCollection, _ClientPkgCollection, i);
                     // ShowDialog blocks until the dialog closes. TheCommand and TheResult are read
                     // afterwards, whether the user applied or cancelled.
                     MyNewConnGroup.ShowDialog();
@@ -591,7 +591,7 @@ namespace AppV_Manage
                 DumpToTextLog(5, "NewConnWizard requested");
 
                 NewConnGroup MyNewConnGroup = new NewConnGroup(true);
-                MyNewConnGroup.InitData(ConnectionGroupCollection, ClientPkgCollection, -1);
+                MyNewConnGroup.InitData(ConnectionGroupCollection, _ClientPkgCollection, -1);
                 MyNewConnGroup.ShowDialog();
 
                 // The new group's GUID is stored before the refresh starts, so it is already set
@@ -704,6 +704,160 @@ namespace AppV_Manage
             }
         }
 
+        /* Turn on/Off the Debug tab's launch buttons together */
+        private void Debug_EnDisableButtons(bool enable)
+        {
+            Debug_app.IsEnabled = enable;
+            Debug_cmd.IsEnabled = enable;
+            Debug_explorer.IsEnabled = enable;
+            Debug_regedit32.IsEnabled = enable;
+            Debug_regedit64.IsEnabled = enable;
+            Debug_ie32.IsEnabled = enable;
+            Debug_ie64.IsEnabled = enable;
+            Debug_ODBC32.IsEnabled = enable;
+            Debug_ODBC64.IsEnabled = enable;
+            Debug_Services.IsEnabled = enable;
+            Debug_Procmon.IsEnabled = enable;
+            Debug_URepair.IsEnabled = enable;
+            Debug_UFiles.IsEnabled = enable;
+            Debug_URegs.IsEnabled = enable;
+        }
+
+        private void DG_DetailVProcs_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                DataGrid dataGrid = sender as DataGrid;
+                TextBlock texBlk = e.OriginalSource as TextBlock;
+                // A right-click outside a row's TextBlock makes texBlk null. The exception is
+                // caught, and the menu entry is left in its previous state.
+                VirtualProcessItem vpi = (VirtualProcessItem)texBlk.DataContext;
+                if (vpi != null)
+                {
+                    ContextMenuService.SetPlacement(dataGrid, System.Windows.Controls.Primitives.PlacementMode.MousePoint);
+                    DbgVProc_Kill.Visibility = Visibility.Visible;
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Ends the selected virtual process. The list is read again afterwards, whether or not the
+        /// process could be ended.
+        /// </summary>
+        private void DbgVProc_Kill_MouseDoubleClick(object sender, RoutedEventArgs e)
+        {
+            int i = DG_DebugVProcs.SelectedIndex;
+            if (i >= 0 && i < DG_DebugVProcs.Items.Count)
+            {
+                VirtualProcessItem vpi = (VirtualProcessItem)DG_DebugVProcs.Items[i];
+                string killCmd = "Stop-Process -Id " + vpi.Pid.ToString() + " (" + vpi.Name + ")";
+                string killResult = "OK.";
+                try
+                {
+                    DumpToTextLog(5, "KILL requested on index=" + i.ToString() + " = " + vpi.Name + " pid " + vpi.Pid.ToString());
+                    Process proc = Process.GetProcessById(vpi.Pid);
+                    proc.Kill();
+                    proc.WaitForExit(5000);
+                    proc.Dispose();
+                }
+                catch (Exception MyExec)
+                {
+                    killResult = "ERROR = " + MyExec.Message;
+                    DumpToTextLog(1, killResult);
+                }
+                AddPsResultInfo(killCmd, killResult);
+                GetVProcsInBackground();
+            }
+        }
+
+        private void Debug_ProcmonBt_Click(object sender, RoutedEventArgs e)
+        {
+            // Detach & launch Process Monitor, found through the search path
+
+            try
+            {
+                int i = DG_DebugPkgs.SelectedIndex;
+                PkgItem CurrentPkg = (PkgItem)DG_DebugPkgs.Items[i];
+                DumpToTextLog(5, "PROCMON requested on index=" + i.ToString() + " = " + CurrentPkg.Name);
+
+                if (CurrentPkg.IsPublishedToUser || CurrentPkg.IsPublishedGlobally)
+                {
+                    // Process Monitor loads its driver, so it asks for elevation like the other
+                    // system tools.
+                    LaunchExternalCmd(true, CurrentPkg.Name, CurrentPkg.PackageId, CurrentPkg.VersionId, @"procmon.exe", @"", null, 0, "");
+                }
+                else
+                {
+                    MessageBox.Show("Please select a different package that has been published", "Unable to process request");
+                }
+            }
+            catch (Exception MyExec)
+            {
+                DumpToTextLog(1, "ERROR = " + MyExec.Message);
+            }
+        }
+
+        private void Debug_UFilesBt_Click(object sender, RoutedEventArgs e)
+        {
+            // The package's files with this user's local and roaming changes laid over them
+
+            try
+            {
+                int i = DG_DebugPkgs.SelectedIndex;
+                PkgItem CurrentPkg = (PkgItem)DG_DebugPkgs.Items[i];
+                DumpToTextLog(5, "USER FILES requested on index=" + i.ToString() + " = " + CurrentPkg.Name);
+
+                if (CurrentPkg.IsPublishedToUser || CurrentPkg.IsPublishedGlobally)
+                {
+                    Mouse.OverrideCursor = Cursors.Wait;
+                    VFiles vFiles = new VFiles();
+                    vFiles.Show();
+                    vFiles.GetPackageLVVs(CurrentPkg);
+                    Mouse.OverrideCursor = null;
+                }
+                else
+                {
+                    MessageBox.Show("Please select a different package that has been published", "Unable to process request");
+                }
+            }
+            catch (Exception MyExec)
+            {
+                Mouse.OverrideCursor = null;
+                DumpToTextLog(1, "ERROR = " + MyExec.Message);
+            }
+        }
+
+        private void Debug_URegsBt_Click(object sender, RoutedEventArgs e)
+        {
+            // The package's registry with this user's changes laid over it
+
+            try
+            {
+                int i = DG_DebugPkgs.SelectedIndex;
+                PkgItem CurrentPkg = (PkgItem)DG_DebugPkgs.Items[i];
+                DumpToTextLog(5, "USER REGISTRY requested on index=" + i.ToString() + " = " + CurrentPkg.Name);
+
+                if (CurrentPkg.IsPublishedToUser || CurrentPkg.IsPublishedGlobally)
+                {
+                    Mouse.OverrideCursor = Cursors.Wait;
+                    VRegs vRegs = new VRegs();
+                    vRegs.Show();
+                    vRegs.GetPackageLVVs(CurrentPkg);
+                    Mouse.OverrideCursor = null;
+                }
+                else
+                {
+                    MessageBox.Show("Please select a different package that has been published", "Unable to process request");
+                }
+            }
+            catch (Exception MyExec)
+            {
+                Mouse.OverrideCursor = null;
+                DumpToTextLog(1, "ERROR = " + MyExec.Message);
+            }
+        }
+
         /// <summary>
         /// The target is launched in the context of the registered package found by UNC path, not
         /// of the grid row itself. If no registered package matches, nothing happens and no message
@@ -810,7 +964,7 @@ namespace AppV_Manage
                 {
                     // The folder is passed as explorer's argument, so the window opens on that
                     // path.
-                    LaunchExternalCmd(false, CurrentPkg.Name, CurrentPkg.PackageId, CurrentPkg.VersionId, @"explorer.exe", Get_ClientConfigPackageInstallRoot() + "\\App-V\\" + CurrentPkg.PackageId + "\\" + CurrentPkg.VersionId + "\\Root", null, 0, "");
+                    LaunchExternalCmd(false, CurrentPkg.Name, CurrentPkg.PackageId, CurrentPkg.VersionId, @"explorer.exe", Get_ClientConfigPackageInstallRoot() + "\\" + CurrentPkg.PackageId + "\\" + CurrentPkg.VersionId + "\\Root", null, 0, "");
                 }
                 else
                 {

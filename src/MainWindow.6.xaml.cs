@@ -432,7 +432,7 @@ namespace AppV_Manage
             {
                 // Failed loading package contents; this is usually reported in the tree as a missing item, no need
                 // to crash over this
-                this.DumpToTextLog(1, "ERROR on display of UncPkg detail: " + ex.Message);
+                DumpToTextLog(1, "ERROR on display of UncPkg detail: " + ex.Message);
             }
 
             finally

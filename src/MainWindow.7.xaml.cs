@@ -329,10 +329,10 @@ namespace AppV_Manage
                     // property name.
                     if (ap.Paths != null) { try { tviAppPath.Items.Add(CreateTVI("PathEnvironmentVariablePrefix: " + ap.Paths)); } catch { } }
                     if (ap.AppId != null) { try { tviAppPath.Items.Add(CreateTVI("Application ID: " + ap.AppId)); } catch { } }
-                    // NotSet is treated as absent, so an enum value that was never assigned adds
+                    // UNKNOWN is treated as absent, so an enum value that was never assigned adds
                     // no Dest or Source node.
-                    if (ap.Dest != AppPath.DestTypeEnum.NotSet) { try { tviAppPath.Items.Add(CreateTVI("Dest: " + ap.Dest.ToString())); } catch { } }
-                    if (ap.Source != AppPath.SourceTypeEnum.NotSet) { try { tviAppPath.Items.Add(CreateTVI("Source: " + ap.Source.ToString())); } catch { } }
+                    if (ap.Dest != RegistryDest.UNKNOWN) { try { tviAppPath.Items.Add(CreateTVI("Dest: " + ap.Dest.ToString())); } catch { } }
+                    if (ap.Source != AppPathSource.UNKNOWN) { try { tviAppPath.Items.Add(CreateTVI("Source: " + ap.Source.ToString())); } catch { } }
                     if (ap.CanAcceptURL != null) { try { tviAppPath.Items.Add(CreateTVI("CanAcceptURL: " + ap.CanAcceptURL)); } catch { } }
                     if (ap.SaveURL != null) { try { tviAppPath.Items.Add(CreateTVI("SaveURL: " + ap.SaveURL)); } catch { } }
                 }

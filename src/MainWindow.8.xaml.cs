@@ -1,5 +1,4 @@
 using AppV_Manage.AppVManifest;
-using AppV_Manage.PowerShellHelper;
 using Gat.Controls;
 using Microsoft.Win32;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Management.Automation;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
-using Tim.ICSharpCode.SharpZipLib.Zip;
 
 namespace AppV_Manage
 {
@@ -414,6 +412,175 @@ namespace AppV_Manage
                     }
                 }
                 catch { }
+            }
+        }
+
+        /// <summary>
+        /// Renders each COM object as its own node: the x86 and x64 classes and interfaces, then
+        /// its ProgIds, AppIds and type libraries. Only present fields are listed, and an exception
+        /// in one object leaves what was added for it and goes on with the next.
+        /// </summary>
+        private void ShowDetailExtComObjectsInTree(TreeViewItem tviComObjects, List<ComObject> comList)
+        {
+            foreach (ComObject com in comList)
+            {
+                try
+                {
+                    TreeViewItem tviCom = CreateTVI("COM Object:");
+                    tviComObjects.Items.Add(tviCom);
+
+                    if (com.typex86 != null)
+                    {
+                        TreeViewItem tvix86 = CreateTVI("x86");
+                        tviCom.Items.Add(tvix86);
+                        ShowDetailExtComArchInTree(tvix86, com.typex86.comclasslist, com.typex86.cominterfacelist);
+                    }
+                    if (com.typex64 != null)
+                    {
+                        TreeViewItem tvix64 = CreateTVI("x64");
+                        tviCom.Items.Add(tvix64);
+                        ShowDetailExtComArchInTree(tvix64, com.typex64.comclasslist, com.typex64.cominterfacelist);
+                    }
+
+                    if (com.ProgIdList != null && com.ProgIdList.Count > 0)
+                    {
+                        TreeViewItem tviProgIds = CreateTVI("ProgIds:");
+                        tviCom.Items.Add(tviProgIds);
+                        foreach (ComProgId progid in com.ProgIdList)
+                        {
+                            TreeViewItem tviProgId = CreateTVI("ProgId: " + progid.name);
+                            tviProgIds.Items.Add(tviProgId);
+                            if (progid.classid != null) { tviProgId.Items.Add(CreateTVI("ClassId: " + progid.classid)); }
+                            if (progid.description != null) { tviProgId.Items.Add(CreateTVI("Description: " + progid.description)); }
+                            if (progid.currentversionprogid != null) { tviProgId.Items.Add(CreateTVI("CurrentVersion ProgId: " + progid.currentversionprogid)); }
+                            if (progid.insertableobject != null) { tviProgId.Items.Add(CreateTVI("InsertableObject: " + progid.insertableobject)); }
+                            if (progid.StdFileEditingProtocol != null && progid.StdFileEditingProtocol.server != null)
+                            { tviProgId.Items.Add(CreateTVI("StdFileEditing Server: " + progid.StdFileEditingProtocol.server)); }
+                        }
+                    }
+
+                    if (com.AppIdList != null && com.AppIdList.Count > 0)
+                    {
+                        TreeViewItem tviAppIds = CreateTVI("AppIds:");
+                        tviCom.Items.Add(tviAppIds);
+                        foreach (ComAppId appid in com.AppIdList)
+                        {
+                            TreeViewItem tviAppId = CreateTVI("AppId: " + appid.appid);
+                            tviAppIds.Items.Add(tviAppId);
+                            if (appid.name != null) { tviAppId.Items.Add(CreateTVI("Name: " + appid.name)); }
+                            if (appid.runas != null) { tviAppId.Items.Add(CreateTVI("RunAs: " + appid.runas)); }
+                        }
+                    }
+
+                    if (com.TypeLibraries != null && com.TypeLibraries.Count > 0)
+                    {
+                        TreeViewItem tviTypeLibs = CreateTVI("TypeLibraries:");
+                        tviCom.Items.Add(tviTypeLibs);
+                        foreach (ComTypeLibrary typelib in com.TypeLibraries)
+                        {
+                            TreeViewItem tviTypeLib = CreateTVI("TypeLibrary: " + typelib.TypeLibraryId);
+                            tviTypeLibs.Items.Add(tviTypeLib);
+                            foreach (ComTypeLibraryVersion tlv in typelib.versions)
+                            {
+                                TreeViewItem tviVersion = CreateTVI("Version: " + tlv.versionnumber);
+                                tviTypeLib.Items.Add(tviVersion);
+                                if (tlv.name != null) { tviVersion.Items.Add(CreateTVI("Name: " + tlv.name)); }
+                                if (tlv.flags != null) { tviVersion.Items.Add(CreateTVI("Flags: " + tlv.flags)); }
+                                if (tlv.helpdirectory != null) { tviVersion.Items.Add(CreateTVI("HelpDirectory: " + tlv.helpdirectory)); }
+                                foreach (ComTypeLibraryVersionLibrary tll in tlv.libraries)
+                                {
+                                    string sLib = "Library: Index=\"" + tll.index + "\"";
+                                    if (tll.win32 != null) { sLib += " Win32=\"" + tll.win32 + "\""; }
+                                    if (tll.win64 != null) { sLib += " Win64=\"" + tll.win64 + "\""; }
+                                    tviVersion.Items.Add(CreateTVI(sLib));
+                                }
+                            }
+                        }
+                    }
+                }
+                catch { }
+            }
+        }
+
+        /// <summary>
+        /// Lists the classes and interfaces of one architecture of a COM object. Either list may be
+        /// null, which adds nothing for it.
+        /// </summary>
+        private void ShowDetailExtComArchInTree(TreeViewItem tviArch, List<ComClass> classList, List<ComInterface> interfaceList)
+        {
+            if (classList != null)
+            {
+                foreach (ComClass cc in classList)
+                {
+                    TreeViewItem tviClass = CreateTVI("Class: " + cc.classid);
+                    tviArch.Items.Add(tviClass);
+                    if (cc.name != null) { tviClass.Items.Add(CreateTVI("Name: " + cc.name)); }
+                    if (cc.progid != null) { tviClass.Items.Add(CreateTVI("ProgId: " + cc.progid)); }
+                    if (cc.versionindependentprogid != null) { tviClass.Items.Add(CreateTVI("VersionIndependentProgId: " + cc.versionindependentprogid)); }
+                    if (cc.typelibraryid != null) { tviClass.Items.Add(CreateTVI("TypeLibraryId: " + cc.typelibraryid)); }
+                    if (cc.inprocserver != null)
+                    {
+                        TreeViewItem tviInproc = CreateTVI("InprocServer:");
+                        tviClass.Items.Add(tviInproc);
+                        if (cc.inprocserver.library != null) { tviInproc.Items.Add(CreateTVI("Library: " + cc.inprocserver.library)); }
+                        if (cc.inprocserver.threadingmodel != null) { tviInproc.Items.Add(CreateTVI("ThreadingModel: " + cc.inprocserver.threadingmodel)); }
+                        if (cc.inprocserver.class_string != null) { tviInproc.Items.Add(CreateTVI("Class: " + cc.inprocserver.class_string)); }
+                        if (cc.inprocserver.assembly != null) { tviInproc.Items.Add(CreateTVI("Assembly: " + cc.inprocserver.assembly)); }
+                        if (cc.inprocserver.runtimeversion != null) { tviInproc.Items.Add(CreateTVI("RuntimeVersion: " + cc.inprocserver.runtimeversion)); }
+                    }
+                    if (cc.inprochandler != null) { tviClass.Items.Add(CreateTVI("InprocHandler: " + cc.inprochandler)); }
+                    if (cc.localserver != null)
+                    {
+                        TreeViewItem tviLocal = CreateTVI("LocalServer:");
+                        tviClass.Items.Add(tviLocal);
+                        if (cc.localserver.commandline != null) { tviLocal.Items.Add(CreateTVI("CommandLine: " + cc.localserver.commandline)); }
+                        if (cc.localserver.serverexecutable != null) { tviLocal.Items.Add(CreateTVI("ServerExecutable: " + cc.localserver.serverexecutable)); }
+                    }
+                    if (cc.shortdisplayname != null) { tviClass.Items.Add(CreateTVI("ShortDisplayName: " + cc.shortdisplayname)); }
+                    if (cc.displayname != null) { tviClass.Items.Add(CreateTVI("DisplayName: " + cc.displayname)); }
+                    if (cc.applicationname != null) { tviClass.Items.Add(CreateTVI("ApplicationName: " + cc.applicationname)); }
+                    if (cc.appid != null) { tviClass.Items.Add(CreateTVI("AppId: " + cc.appid)); }
+                    if (cc.defaulticon != null) { tviClass.Items.Add(CreateTVI("DefaultIcon: " + cc.defaulticon)); }
+                    if (cc.defaultextension != null) { tviClass.Items.Add(CreateTVI("DefaultExtension: " + cc.defaultextension)); }
+                    if (cc.insertableobject != null) { tviClass.Items.Add(CreateTVI("InsertableObject: " + cc.insertableobject)); }
+                    if (cc.activexcontrol != null) { tviClass.Items.Add(CreateTVI("ActiveXControl: " + cc.activexcontrol)); }
+                    if (cc.toolboxbitmap32 != null) { tviClass.Items.Add(CreateTVI("ToolboxBitmap32: " + cc.toolboxbitmap32)); }
+                    if (cc.version != null) { tviClass.Items.Add(CreateTVI("Version: " + cc.version)); }
+                    if (cc.treatas != null) { tviClass.Items.Add(CreateTVI("TreatAs: " + cc.treatas)); }
+                    if (cc.autotreatas != null) { tviClass.Items.Add(CreateTVI("AutoTreatAs: " + cc.autotreatas)); }
+                    if (cc.autoconvertto != null) { tviClass.Items.Add(CreateTVI("AutoConvertTo: " + cc.autoconvertto)); }
+                    if (cc.disablelowilprocessisolation != null) { tviClass.Items.Add(CreateTVI("DisableLowILProcessIsolation: " + cc.disablelowilprocessisolation)); }
+                    if (cc.VerbList != null)
+                    {
+                        foreach (ComVerb verb in cc.VerbList)
+                        {
+                            tviClass.Items.Add(CreateTVI("Verb: Index=\"" + verb.Index + "\" Value=\"" + verb.Value + "\""));
+                        }
+                    }
+                    foreach (ComImplementedCategory cat in cc.implementedcategies)
+                    {
+                        tviClass.Items.Add(CreateTVI("ImplementedCategory: " + cat.id + " " + cat.name));
+                    }
+                }
+            }
+            if (interfaceList != null)
+            {
+                foreach (ComInterface ci in interfaceList)
+                {
+                    TreeViewItem tviInterface = CreateTVI("Interface: " + ci.interfaceid);
+                    tviArch.Items.Add(tviInterface);
+                    if (ci.description != null) { tviInterface.Items.Add(CreateTVI("Description: " + ci.description)); }
+                    tviInterface.Items.Add(CreateTVI("NumMethods: " + ci.nummethods.ToString()));
+                    if (ci.proxystubclassid != null) { tviInterface.Items.Add(CreateTVI("ProxyStubClassId: " + ci.proxystubclassid)); }
+                    if (ci.baseinterface != null) { tviInterface.Items.Add(CreateTVI("BaseInterface: " + ci.baseinterface)); }
+                    if (ci.TypeLibraryList != null)
+                    {
+                        foreach (ComTypeLibrary tl in ci.TypeLibraryList)
+                        {
+                            tviInterface.Items.Add(CreateTVI("TypeLibrary: " + tl.TypeLibraryId + " Version " + tl.versionnumber));
+                        }
+                    }
+                }
             }
         }
     }

@@ -25,7 +25,7 @@ namespace AppV_Manage
             if (pkgitem != null)
                 try
                 {
-                    _ = DumpToTextLog(PsLogInfo, "Publish (Global) requested on " + pkgitem.Name);
+                    DumpToTextLog(PsLogInfo, "Publish (Global) requested on " + pkgitem.Name);
                     // Publishing with -Global needs administrative rights. Running the cmdlet
                     // in-process is only attempted when the current process is already elevated.
                     if (IsUserAnAdmin)
@@ -67,7 +67,7 @@ namespace AppV_Manage
                         cmd_OutDefault.MergeMyResults(PipelineResultTypes.Error, PipelineResultTypes.Output);
                         pipeline.Commands.Add(cmd_OutDefault);
                         Collection<PSObject> results = pipeline.Invoke();
-                        _ = DumpToTextLog(PsLogInfo, "DetermineIfPublishWorked_ViaPS:  num results=" + results.Count);
+                        DumpToTextLog(PsLogInfo, "DetermineIfPublishWorked_ViaPS:  num results=" + results.Count);
                         // HadErrors is checked rather than the result count, because output has
                         // already been consumed by Out-Default.
                         if (pipeline.HadErrors)
@@ -81,20 +81,20 @@ namespace AppV_Manage
                                 {
                                     if (errResult.Length > 0) errResult += "\n";
                                     errResult = errResult + errObj;
-                                    _ = DumpToTextLog(PsLogError, "PublishErrorResult=" + errObj);
+                                    DumpToTextLog(PsLogError, "PublishErrorResult=" + errObj);
                                 }
 
                                 _ = MessageBox.Show(errResult, "Error from Client PowerShell API", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                _ = AddPsResultInfo(psCommand, errResult);
-                                _ = GetEventsInBackground();
+                                AddPsResultInfo(psCommand, errResult);
+                                GetEventsInBackground();
                             }
 
                             bResult = false;
                         }
                         else
                         {
-                            foreach (PSObject result in results) _ = DumpToTextLog(9, "PublishResult=" + result);
-                            _ = AddPsResultInfo(psCommand, "OK.");
+                            foreach (PSObject result in results) DumpToTextLog(9, "PublishResult=" + result);
+                            AddPsResultInfo(psCommand, "OK.");
                         }
                     }
                     else
@@ -125,13 +125,13 @@ namespace AppV_Manage
                             // code is not read.
                             _ = process.WaitForExit(30000);
                             process.Dispose();
-                            _ = AddPsResultInfo(psCommand, "OK.");
+                            AddPsResultInfo(psCommand, "OK.");
                         }
                         catch (Exception ex)
                         {
                             errmsg = "ERROR in UNC_BPublishGlobally_Click using RunAs: " + ex.Message;
-                            _ = DumpToTextLog(PsLogError, errmsg);
-                            _ = AddPsResultInfo(psCommand, errmsg);
+                            DumpToTextLog(PsLogError, errmsg);
+                            AddPsResultInfo(psCommand, errmsg);
                             bResult = false;
                         }
                     }
@@ -144,9 +144,9 @@ namespace AppV_Manage
                 catch (Exception ex)
                 {
                     errmsg = "ERROR in PublishToGlobally_Click: " + ex.Message;
-                    _ = DumpToTextLog(PsLogError, errmsg);
-                    _ = AddPsResultInfo(psCommand, errmsg);
-                    _ = GetEventsInBackground();
+                    DumpToTextLog(PsLogError, errmsg);
+                    AddPsResultInfo(psCommand, errmsg);
+                    GetEventsInBackground();
                     bResult = false;
                 }
             else bResult = false;
@@ -165,7 +165,7 @@ namespace AppV_Manage
             if (selectedIndex >= 0 && selectedIndex < DG_UncPkgs.Items.Count)
             {
                 UNC_DisableAllButtons();
-                if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex])) _ = GetDataFromClientInBackground();
+                if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex])) GetDataFromClientInBackground();
             }
 
             Mouse.OverrideCursor = null;
@@ -184,12 +184,12 @@ namespace AppV_Manage
                 if (((PkgItem)DG_UncPkgs.Items[selectedIndex]).UserCfgFile.Count == 0)
                 {
                     UNC_DisableAllButtons();
-                    if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex])) _ = GetDataFromClientInBackground();
+                    if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex])) GetDataFromClientInBackground();
                 }
                 else if (((PkgItem)DG_UncPkgs.Items[selectedIndex]).UserCfgFile.Count == 1)
                 {
                     UNC_DisableAllButtons();
-                    if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex], ((PkgItem)DG_UncPkgs.Items[selectedIndex]).UserCfgFile[0])) _ = GetDataFromClientInBackground();
+                    if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex], ((PkgItem)DG_UncPkgs.Items[selectedIndex]).UserCfgFile[0])) GetDataFromClientInBackground();
                 }
                 else
                 {
@@ -201,7 +201,7 @@ namespace AppV_Manage
                     if (win.ExitCode == 0)
                     {
                         UNC_DisableAllButtons();
-                        if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex], ((PkgItem)DG_UncPkgs.Items[selectedIndex]).UserCfgFile[win.Selection])) _ = GetDataFromClientInBackground();
+                        if (UNC_BPublishToMe_WithCfg((PkgItem)DG_UncPkgs.Items[selectedIndex], ((PkgItem)DG_UncPkgs.Items[selectedIndex]).UserCfgFile[win.Selection])) GetDataFromClientInBackground();
                     }
                 }
 
@@ -215,7 +215,7 @@ namespace AppV_Manage
         private bool UNC_BPublishToMe_WithCfg(PkgItem pkgitem, string ConfigFile = "")
         {
             var result = true;
-            if (UNC_BPublishToMe_WithCfg_Action(pkgitem, ConfigFile)) _ = GetDataFromClientInBackground();
+            if (UNC_BPublishToMe_WithCfg_Action(pkgitem, ConfigFile)) GetDataFromClientInBackground();
             return result;
         }
 
@@ -232,7 +232,7 @@ namespace AppV_Manage
             if (pkgitem != null)
                 try
                 {
-                    _ = DumpToTextLog(PsLogInfo, "Publish (User) requested on " + pkgitem.Name);
+                    DumpToTextLog(PsLogInfo, "Publish (User) requested on " + pkgitem.Name);
                     var rspace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                     rspace.Open();
                     if (R_RequirePSImport)
@@ -256,7 +256,7 @@ namespace AppV_Manage
                     cmd_OutDefault.MergeMyResults(PipelineResultTypes.Error, PipelineResultTypes.Output);
                     pipeline.Commands.Add(cmd_OutDefault);
                     Collection<PSObject> results = pipeline.Invoke();
-                    _ = DumpToTextLog(PsLogInfo, "DetermineIfPublishWorked_ViaPS:  num results=" + results.Count);
+                    DumpToTextLog(PsLogInfo, "DetermineIfPublishWorked_ViaPS:  num results=" + results.Count);
                     if (pipeline.HadErrors)
                     {
                         while (!pipeline.Error.EndOfPipeline)
@@ -266,20 +266,20 @@ namespace AppV_Manage
                             {
                                 if (errResult.Length > 0) errResult += "\n";
                                 errResult = errResult + errObj;
-                                _ = DumpToTextLog(PsLogError, "PublishWithCfgErrorResult=" + errObj);
+                                DumpToTextLog(PsLogError, "PublishWithCfgErrorResult=" + errObj);
                             }
 
                             _ = MessageBox.Show(errResult, "Error from Client PowerShell API", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            _ = AddPsResultInfo(psCommand, errResult);
-                            _ = GetEventsInBackground();
+                            AddPsResultInfo(psCommand, errResult);
+                            GetEventsInBackground();
                         }
 
                         result = false;
                     }
                     else
                     {
-                        foreach (PSObject psResult in results) _ = DumpToTextLog(9, "PublishResult=" + psResult);
-                        _ = AddPsResultInfo(psCommand, "OK.");
+                        foreach (PSObject psResult in results) DumpToTextLog(9, "PublishResult=" + psResult);
+                        AddPsResultInfo(psCommand, "OK.");
                     }
 
                     Publishing_RememberedUNC = pkgitem.UNCPath;
@@ -287,9 +287,9 @@ namespace AppV_Manage
                 catch (Exception ex)
                 {
                     errmsg = "ERROR in PublishToMe_Click: " + ex.Message;
-                    _ = DumpToTextLog(PsLogError, errmsg);
-                    _ = AddPsResultInfo(psCommand, errmsg);
-                    _ = GetEventsInBackground();
+                    DumpToTextLog(PsLogError, errmsg);
+                    AddPsResultInfo(psCommand, errmsg);
+                    GetEventsInBackground();
                     result = false;
                 }
 
@@ -311,9 +311,9 @@ namespace AppV_Manage
                     if (UNC_BUnPublish_Action((PkgItem)DG_UncPkgs.Items[selectedIndex]))
                     {
                         Publishing_RememberedUNC = ((PkgItem)DG_UncPkgs.Items[selectedIndex]).UNCPath;
-                        _ = GetDataFromClientInBackground();
+                        GetDataFromClientInBackground();
                     }
-                    else _ = GetEventsInBackground();
+                    else GetEventsInBackground();
                 }
                 catch
                 {
@@ -333,7 +333,7 @@ namespace AppV_Manage
             var errmsg = string.Empty;
             try
             {
-                _ = DumpToTextLog(PsLogInfo, "Unpublish requested on " + pkgi.Name);
+                DumpToTextLog(PsLogInfo, "Unpublish requested on " + pkgi.Name);
                 // Removing a per-user publish needs no elevation. Only a global unpublish from a
                 // non-admin session has to go through the elevated external process.
                 if (IsUserAnAdmin || !pkgi.IsPublishedGlobally)
@@ -367,7 +367,7 @@ namespace AppV_Manage
                     cmd_OutDefault.MergeMyResults(PipelineResultTypes.Error, PipelineResultTypes.Output);
                     pipeline.Commands.Add(cmd_OutDefault);
                     Collection<PSObject> results = pipeline.Invoke();
-                    _ = DumpToTextLog(PsLogInfo, "DetermineIfUnpublishWorked_ViaPS:  num results=" + results.Count);
+                    DumpToTextLog(PsLogInfo, "DetermineIfUnpublishWorked_ViaPS:  num results=" + results.Count);
                     if (pipeline.HadErrors)
                         while (!pipeline.Error.EndOfPipeline)
                         {
@@ -376,16 +376,16 @@ namespace AppV_Manage
                             {
                                 if (errResult.Length > 0) errResult += "\n";
                                 errResult = errResult + errObj;
-                                _ = DumpToTextLog(PsLogError, "UnpublishErrorResult=" + errObj);
+                                DumpToTextLog(PsLogError, "UnpublishErrorResult=" + errObj);
                             }
 
                             _ = MessageBox.Show(errResult, "Error from Client PowerShell API", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            _ = AddPsResultInfo(psCommand, errResult);
+                            AddPsResultInfo(psCommand, errResult);
                         }
                     else
                     {
-                        foreach (PSObject result in results) _ = DumpToTextLog(9, "UnpublishResult=" + result);
-                        _ = AddPsResultInfo(psCommand, "OK.");
+                        foreach (PSObject result in results) DumpToTextLog(9, "UnpublishResult=" + result);
+                        AddPsResultInfo(psCommand, "OK.");
                     }
                 }
                 else
@@ -408,13 +408,13 @@ namespace AppV_Manage
                         _ = process.Start();
                         _ = process.WaitForExit(30000);
                         process.Dispose();
-                        _ = AddPsResultInfo(psCommand, "OK.");
+                        AddPsResultInfo(psCommand, "OK.");
                     }
                     catch (Exception ex)
                     {
                         errmsg = "ERROR in UNC_BUnPublishGlobally_Click using RunAs: " + ex.Message;
-                        _ = DumpToTextLog(PsLogError, errmsg);
-                        _ = AddPsResultInfo(psCommand, errmsg);
+                        DumpToTextLog(PsLogError, errmsg);
+                        AddPsResultInfo(psCommand, errmsg);
                     }
                 }
 
@@ -423,8 +423,8 @@ namespace AppV_Manage
             catch (Exception ex)
             {
                 errmsg = "ERROR in UnPublishTo_Click: " + ex.Message;
-                _ = DumpToTextLog(PsLogError, errmsg);
-                _ = AddPsResultInfo(psCommand, errmsg);
+                DumpToTextLog(PsLogError, errmsg);
+                AddPsResultInfo(psCommand, errmsg);
             }
 
             return false;
@@ -439,7 +439,7 @@ namespace AppV_Manage
             Mouse.OverrideCursor = Cursors.Wait;
             UNC_DisableAllButtons();
             var selectedIndex = DG_UncPkgs.SelectedIndex;
-            if (selectedIndex >= 0 && selectedIndex < DG_UncPkgs.Items.Count && UNC_LoadPackage((PkgItem)DG_UncPkgs.Items[selectedIndex])) _ = GetDataFromClientInBackground();
+            if (selectedIndex >= 0 && selectedIndex < DG_UncPkgs.Items.Count && UNC_LoadPackage((PkgItem)DG_UncPkgs.Items[selectedIndex])) GetDataFromClientInBackground();
             Mouse.OverrideCursor = null;
         }
 
@@ -455,7 +455,7 @@ namespace AppV_Manage
             if (pkgitem != null)
                 try
                 {
-                    _ = DumpToTextLog(PsLogInfo, "Mount requested on " + pkgitem.Name);
+                    DumpToTextLog(PsLogInfo, "Mount requested on " + pkgitem.Name);
                     var rspace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                     rspace.Open();
                     if (R_RequirePSImport)
@@ -479,7 +479,7 @@ namespace AppV_Manage
                     Collection<PSObject> results = pipeline.Invoke();
                     // The log label says Repair, but the command issued above is
                     // Mount-AppvClientPackage.
-                    _ = DumpToTextLog(PsLogInfo, "DetermineIfRepairWorked_ViaPS:  num results=" + results.Count);
+                    DumpToTextLog(PsLogInfo, "DetermineIfRepairWorked_ViaPS:  num results=" + results.Count);
 
                     if (pipeline.HadErrors)
                     {
@@ -490,19 +490,19 @@ namespace AppV_Manage
                             {
                                 if (errResult.Length > 0) errResult += "\n";
                                 errResult = errResult + errObj;
-                                _ = DumpToTextLog(PsLogError, "LoadErrorResult=" + errObj);
+                                DumpToTextLog(PsLogError, "LoadErrorResult=" + errObj);
                             }
 
                             _ = MessageBox.Show(errResult, "Error from Client PowerShell API", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            _ = AddPsResultInfo(psCommand, errResult);
-                            _ = GetEventsInBackground();
+                            AddPsResultInfo(psCommand, errResult);
+                            GetEventsInBackground();
                             result = false;
                         }
                     }
                     else
                     {
-                        foreach (PSObject psResult in results) _ = DumpToTextLog(9, "LoadResult=" + psResult);
-                        _ = AddPsResultInfo(psCommand, "OK.");
+                        foreach (PSObject psResult in results) DumpToTextLog(9, "LoadResult=" + psResult);
+                        AddPsResultInfo(psCommand, "OK.");
                     }
 
                     Publishing_RememberedUNC = pkgitem.UNCPath;
@@ -510,9 +510,9 @@ namespace AppV_Manage
                 catch (Exception ex)
                 {
                     errmsg = "ERROR in Mount_Click: " + ex.Message;
-                    _ = DumpToTextLog(PsLogError, errmsg);
-                    _ = AddPsResultInfo(psCommand, errmsg);
-                    _ = GetEventsInBackground();
+                    DumpToTextLog(PsLogError, errmsg);
+                    AddPsResultInfo(psCommand, errmsg);
+                    GetEventsInBackground();
                     result = false;
                 }
 
@@ -528,7 +528,7 @@ namespace AppV_Manage
             UNC_DisableAllButtons();
             var selectedIndex = DG_UncPkgs.SelectedIndex;
             if (selectedIndex >= 0 && selectedIndex < DG_UncPkgs.Items.Count) UNC_CreateBIPolicy((PkgItem)DG_UncPkgs.Items[selectedIndex]);
-            _ = GetDataFromClientInBackground();
+            GetDataFromClientInBackground();
         }
 
         /// <summary>
@@ -579,9 +579,9 @@ namespace AppV_Manage
                 // The text is run as a script rather than as a Command. This is because it assigns
                 // variables and uses stream redirection, which a single Command object cannot
                 // express.
-                _ = pipeline.Commands.AddScript(pipelineText);
+                pipeline.Commands.AddScript(pipelineText);
                 Collection<PSObject> results = pipeline.Invoke();
-                _ = DumpToTextLog(9, "UNC_CreateBIPolicy_ViaPS:  num results=" + results.Count);
+                DumpToTextLog(9, "UNC_CreateBIPolicy_ViaPS:  num results=" + results.Count);
                 if (pipeline.HadErrors)
                 {
                     while (!pipeline.Error.EndOfPipeline)
@@ -591,7 +591,7 @@ namespace AppV_Manage
                         {
                             if (errResult.Length > 0) errResult += "\n";
                             errResult = errResult + errObj;
-                            _ = DumpToTextLog(PsLogError, "ExternalCmdErrorResult=" + errObj);
+                            DumpToTextLog(PsLogError, "ExternalCmdErrorResult=" + errObj);
                         }
 
                         _ = MessageBox.Show(errResult, "Error from Client PowerShell API", MessageBoxButton.OK, MessageBoxImage.Exclamation);
@@ -618,11 +618,11 @@ namespace AppV_Manage
             }
             catch (Exception ex)
             {
-                _ = DumpToTextLog(PsLogError, "ERROR = " + ex.Message);
+                DumpToTextLog(PsLogError, "ERROR = " + ex.Message);
                 errmsg = ex.Message;
             }
 
-            _ = AddPsResultInfo(psCommand, errmsg);
+            AddPsResultInfo(psCommand, errmsg);
         }
 
         /// <summary>
@@ -648,7 +648,7 @@ namespace AppV_Manage
             if (selectedIndex >= 0 && selectedIndex < DG_UncPkgs.Items.Count)
             {
                 _ = UNC_Scan((PkgItem)DG_UncPkgs.Items[selectedIndex], true);
-                _ = GetDataFromClientInBackground();
+                GetDataFromClientInBackground();
             }
 
             Mouse.OverrideCursor = null;
@@ -663,12 +663,12 @@ namespace AppV_Manage
             var result = true;
             try
             {
-                _ = DumpToTextLog(PsLogInfo, "AV Scan requested on " + pkgitem.Name);
+                DumpToTextLog(PsLogInfo, "AV Scan requested on " + pkgitem.Name);
                 // A package below 100 percent loaded is mounted first, so all of its files are on
                 // disk before the scanner reads the folder. The mount result is ignored, and the
                 // scan runs anyway.
                 if (pkgitem.PercentLoaded < 100U) _ = UNC_LoadPackage(pkgitem);
-                _ = LaunchAntiVirus(Get_ClientConfigPackageInstallRoot() + "\\" + pkgitem.PackageId + "\\" + pkgitem.VersionId, showSuccess);
+                LaunchAntiVirus(Get_ClientConfigPackageInstallRoot() + "\\" + pkgitem.PackageId + "\\" + pkgitem.VersionId, showSuccess);
             }
             catch
             {
@@ -692,8 +692,8 @@ namespace AppV_Manage
             if (selectedIndex >= 0 && selectedIndex < DG_UncPkgs.Items.Count)
                 try
                 {
-                    _ = DumpToTextLog(PsLogInfo, "Repair requested on index=" + selectedIndex + " = " + ((PkgItem)DG_UncPkgs.Items[selectedIndex]).Name);
-                    _ = DumpToTextLog(PsLogUIDebug, "SelRepair requested");
+                    DumpToTextLog(PsLogInfo, "Repair requested on index=" + selectedIndex + " = " + ((PkgItem)DG_UncPkgs.Items[selectedIndex]).Name);
+                    DumpToTextLog(PsLogUIDebug, "SelRepair requested");
                     // The scope follows where the package is published: both, global only, or user
                     // only. If it is published nowhere, the scope stays None.
                     var sType = SelRepairTypes.Both;
@@ -769,15 +769,15 @@ namespace AppV_Manage
                     }
                     catch (Exception ex)
                     {
-                        _ = DumpToTextLog(PsLogError, "ERROR = " + ex.Message);
+                        DumpToTextLog(PsLogError, "ERROR = " + ex.Message);
                     }
                 }
                 catch (Exception ex)
                 {
                     errmsg = "ERROR in PkgRepair_Click: " + ex.Message;
-                    _ = DumpToTextLog(PsLogError, errmsg);
-                    _ = AddPsResultInfo(psCommand, errmsg);
-                    _ = GetEventsInBackground();
+                    DumpToTextLog(PsLogError, errmsg);
+                    AddPsResultInfo(psCommand, errmsg);
+                    GetEventsInBackground();
                 }
         }
     }

@@ -1,6 +1,7 @@
 namespace AppV_Manage
 {
     using System;
+    using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Diagnostics;
     using System.IO;
@@ -378,6 +379,173 @@ namespace AppV_Manage
         }
 
 
+
+        #region Clients Package Tab
+
+        /// <summary>
+        /// Both grids are bound to the live collections, so later Clear or Add calls show after an
+        /// Items.Refresh.
+        /// </summary>
+        private void InitTabPackages()
+        {
+            DG_ClientPkgs.ItemsSource = _ClientPkgCollection;
+            DG_ClientPkgDetail.ItemsSource = _DisplayPropertyRow;
+
+            DG_ClientPkgs.Items.Refresh();
+            DG_ClientPkgDetail.Items.Refresh();
+            Packages_Cleanout_Button.IsEnabled = (_ClientPkgCollection.Count > 0);
+
+            return;
+        }
+
+        /// <summary>
+        /// Both collections are cleared in place rather than replaced, so the grids bound to them
+        /// stay attached to the same objects.
+        /// </summary>
+        private void ClearTabPackages(bool refresh)
+        {
+            _ClientPkgCollection.Clear();
+            _DisplayPropertyRow.Clear();
+
+            if (refresh)
+            {
+                UpdateTabPackages();
+            }
+            return;
+        }
+
+        private void UpdateTabPackages()
+        {
+            // A finished read swaps in a new client collection, so the grid is pointed at it
+            // again.
+            if (DG_ClientPkgs.ItemsSource != _ClientPkgCollection)
+            {
+                DG_ClientPkgs.ItemsSource = _ClientPkgCollection;
+            }
+            DG_ClientPkgs.Items.Refresh();
+            DG_ClientPkgDetail.Items.Refresh();
+
+            // Clean Out needs at least one package at the client.
+            Packages_Cleanout_Button.IsEnabled = (_ClientPkgCollection.Count > 0);
+
+            return;
+        }
+
+        private void DG_ClientPkgs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Deselection events carry no added items, so the detail grid keeps its last rows
+            // until a new package is picked.
+            if (e.AddedItems.Count > 0)
+            {
+                try
+                {
+                    _DisplayPropertyRow.Clear();
+                    int index = DG_ClientPkgs.SelectedIndex;
+                    if (index >= 0 && index < DG_ClientPkgs.Items.Count)
+                    {
+                        PkgItem pkgi = (PkgItem)DG_ClientPkgs.Items[index];
+                        DumpToTextLog(9, @"DISPLAY requested on client index=" + index.ToString() + " = " + pkgi.Name);
+
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("Name", pkgi.Name));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("PackageId", pkgi.PackageId));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("VersionId", pkgi.VersionId));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("Version", pkgi.Version));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("Path", pkgi.UNCPath));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("PackageSize", pkgi.PackageSize.ToString("N0")));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("PercentLoaded", pkgi.PercentLoaded.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("IsPublishedGlobally", pkgi.IsPublishedGlobally.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("IsPublishedToUser", pkgi.IsPublishedToUser.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("InUse", pkgi.InUse.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("IsLoading", pkgi.IsLoading.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("HasAssetIntelligence", pkgi.HasAssetIntelligence.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("UserPending", pkgi.UserPending.ToString()));
+                        _DisplayPropertyRow.Add(new DisplayPropertyRow("GlobalPending", pkgi.GlobalPending.ToString()));
+                        if (pkgi.IsInAnyConnGroup)
+                        {
+                            _DisplayPropertyRow.Add(new DisplayPropertyRow("ConnectionGroups", string.Join("\r\n", pkgi.ConnGroupNames)));
+                        }
+
+                        // The client's own copies of the package's XML files. Each row is named with
+                        // the string that ClientPkgDetails_UpdateContextMenuItems matches to offer
+                        // the file for viewing, and is shown only when the file is there.
+                        string pkgFolder = Get_ClientConfigPackageInstallRoot() + "\\" + pkgi.PackageId + "\\" + pkgi.VersionId;
+                        string catalogFolder = "\\Microsoft\\AppV\\Client\\Catalog\\Packages\\{" + pkgi.PackageId + "}\\{" + pkgi.VersionId + "}";
+                        string machineCatalog = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + catalogFolder;
+                        string userCatalog = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + catalogFolder;
+
+                        string fileName = pkgFolder + "\\AppxManifest.xml";
+                        if (File.Exists(fileName))
+                        {
+                            _DisplayPropertyRow.Add(new DisplayPropertyRow(Properties.Resources.CPD_Mi_ViewFileCAppX_String, fileName));
+                        }
+                        fileName = machineCatalog + "\\DeploymentConfiguration.xml";
+                        if (File.Exists(fileName))
+                        {
+                            _DisplayPropertyRow.Add(new DisplayPropertyRow(Properties.Resources.CPD_Mi_ViewFileCDCF_String, fileName));
+                        }
+                        fileName = machineCatalog + "\\UserDeploymentConfiguration.xml";
+                        if (File.Exists(fileName))
+                        {
+                            _DisplayPropertyRow.Add(new DisplayPropertyRow(Properties.Resources.CPD_Mi_ViewFileCUCF_G_String, fileName));
+                        }
+                        fileName = userCatalog + "\\UserDeploymentConfiguration.xml";
+                        if (File.Exists(fileName))
+                        {
+                            _DisplayPropertyRow.Add(new DisplayPropertyRow(Properties.Resources.CPD_Mi_ViewFileCUCF_U_String, fileName));
+                        }
+                    }
+
+                    DG_ClientPkgDetail.Items.Refresh();
+                    DG_ClientPkgDetail.Visibility = Visibility.Visible;
+                }
+                catch (Exception ex)
+                {
+                    DumpToTextLog(1, @"ERROR Displaying ClientPkgInfo=" + ex.Message);
+                }
+            }
+            return;
+        }
+
+        /// <summary>
+        /// Unpublishes and removes every package at the client, one after the other, as the simple
+        /// Remove does it for one package, then reads the client again.
+        /// </summary>
+        private void Packages_Clearout_Click(object sender, RoutedEventArgs e)
+        {
+            if (MessageBox.Show("Unpublish and remove all " + _ClientPkgCollection.Count.ToString() + " packages from this client?", "Clean Out the App-V Client?",
+                                MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
+            { return; }
+
+            Mouse.OverrideCursor = Cursors.Wait;
+            Packages_Cleanout_Button.IsEnabled = false;
+
+            // A copy is walked, so nothing that touches the collection meanwhile can break the loop.
+            foreach (PkgItem pkgi in new List<PkgItem>(_ClientPkgCollection))
+            {
+                Client_ActionStatusLabel.Content = "Removing: " + pkgi.Name;
+                System.Windows.Forms.Application.DoEvents();
+                try
+                {
+                    DumpToTextLog(8, "Clean Out requested on " + pkgi.Name);
+                    SimpleUnpublishRemove(pkgi);
+                }
+                catch (Exception ex)
+                {
+                    string err = "ERROR in Packages_Clearout_Click: " + ex.Message;
+                    DumpToTextLog(1, err);
+                    AddPsResultInfo("Remove-AppvClientPackage -PackageId " + pkgi.PackageId + " -VersionId " + pkgi.VersionId, err);
+                }
+            }
+            Client_ActionStatusLabel.Content = "Clean Out Complete.";
+
+            // The removals show up in the App-V event logs and in the client's package list.
+            GetEventsInBackground();
+            GetDataFromClientInBackground();
+
+            Mouse.OverrideCursor = null;
+        }
+
+        #endregion Clients Package Tab
 
         #region Clients Package Details
 

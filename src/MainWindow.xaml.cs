@@ -201,16 +201,6 @@ namespace AppV_Manage
     }
 
     /// <summary>
-    /// Set by LocateACE. An empty string means the editor was not located or reading its key
-    /// failed.
-    /// </summary>
-    private string R_Ace_Exe = "";
-    private string R_Ace_Version = "";
-
-    private string R_FEP_Exe = "";
-    private string R_Symantec_Enterprise_Exe = "";
-
-    /// <summary>
     /// Products are probed in a fixed order, and the first one found ends the search. At most one
     /// R_Have* product flag becomes true on a given call, so reordering the checks changes which
     /// scanner is chosen when several are installed. Returns false when none is found, and

@@ -1,7 +1,3 @@
-using AppV_Manage.Log;
-using AppV_Manage.UIs;
-using AppVNDS.WpfTooltipHelper;
-using Microsoft.Diagnostics.Tracing.Parsers.AppV;
 using Microsoft.PowerShell;
 using Microsoft.Win32;
 using System;
@@ -48,7 +44,7 @@ namespace AppV_Manage
                     // (titles, labels, buttons). A tab height of 400 leaves 400 - 162 = 238 before
                     // the optional grids are subtracted.
                     double AvailableHeight = newHeight - 30 - 30 - 24 - 24 - 0 - 24 - 0 - 30;
-                    if (ClientPubSvrCollection.Count > 0)
+                    if (_ClientPubSvrCollection.Count > 0)
                     {
                         ClientConfig_labelPubSvrs.Content = "Publishing Servers:";
                         DG_ClientPubSvrs.Visibility = Visibility.Visible;
@@ -63,7 +59,7 @@ namespace AppV_Manage
                         DG_ClientPubSvrs.Visibility = Visibility.Hidden;
                         ClientConfigRow5.Height = new GridLength(0);
                     }
-                    if (ClientrunVirtualCollection.Count > 0)
+                    if (_ClientRunVirtualCollection.Count > 0)
                     {
                         ClientConfig_labelRVE.Content = "RunVirtual Entries:";
                         DG_ClientRunVirtual.Visibility = Visibility.Visible;
@@ -378,10 +374,9 @@ namespace AppV_Manage
                         switch (Convert.ToString(rkAOssString.GetValue(sReg_SimpleUI_Pub)).ToUpper())
                         {
                             case "GLOBAL": R_SimpleUI_Pub_Global = true; break;
-                            // The save method writes "User/WithConfig", not "UserWithConfig". That
-                            // saved value does not match this case when read back, so it falls to
-                            // the default.
-                            case "USERWITHCONFIG": R_SimpleUI_Pub_Global = false; R_SimpleUI_Pub_UserCfg = true; break;
+                            // The save method writes "Global", "User/WithConfig" or "User/NoConfig";
+                            // the last, like any other value, falls to the default.
+                            case "USER/WITHCONFIG": R_SimpleUI_Pub_Global = false; R_SimpleUI_Pub_UserCfg = true; break;
                             default: R_SimpleUI_Pub_Global = false; R_SimpleUI_Pub_UserCfg = false; break;
                         }
                     }

@@ -13,7 +13,6 @@ using Microsoft.Diagnostics.Tracing.Session;
 using System.Runtime.Remoting.Messaging;
 using System.Collections.Concurrent;
 using System.Windows.Threading;
-using static AppV_Manage.XmlSerialThreadSafe;
 
 namespace AppV_Manage
 {
@@ -22,8 +21,7 @@ namespace AppV_Manage
     /// </summary>
     /// <seealso cref="System.Windows.Window" />
     /// <seealso cref="System.Windows.Markup.IComponentConnector" />
-    /// <seealso cref="System.Windows.Markup.IStyleConnector" />
-    public partial class MainWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class MainWindow : System.Windows.Window
     {
         /// <summary>
         /// Bs the g PKG RDR_ do work.
@@ -392,7 +390,7 @@ namespace AppV_Manage
 
                 worker.ReportProgress((int)percentBegin);
                 int updateCount = 0;
-                foreach (RunVirtualEntry rFC in ClientrunVirtualCollection)
+                foreach (RunVirtualEntry rFC in _ClientRunVirtualCollection)
                 {
                     for (int j = 0; j < _TClientPkgCollection.Count; ++j)
                     {
@@ -571,7 +569,7 @@ namespace AppV_Manage
             {
                 // The finished temporary collections replace the displayed ones by reference.
                 this._UncPkgCollection = this._TUncPkgCollection;
-                this._ClientPkgCollection = this._TClientPkgCollection;
+                _ClientPkgCollection = this._TClientPkgCollection;
                 this._ConnectionGroupCollection = this._TConnectionGroupCollection;
                 this._DebugPkgCollection = this._TDebugPkgCollection;
                 foreach (PSError pe in this._TPSError_PkgRdr) { AddPsResultInfo(pe); }
@@ -850,9 +848,9 @@ namespace AppV_Manage
                     catch { }
                 }
             }
-            this._ClientConfigCollection = this._TClientConfigCollection;
-            this._ClientRunVirtualCollection = this._TClientRunVirtualCollection;
-            this._ClientPubSvrCollection = this._TClientPubSvrCollection;
+            _ClientConfigCollection = this._TClientConfigCollection;
+            _ClientRunVirtualCollection = this._TClientRunVirtualCollection;
+            _ClientPubSvrCollection = this._TClientPubSvrCollection;
             foreach (PSError pe in this._TPSError_ClientConfig) { AddPsResultInfo(pe); }
             this._TPSError_ClientConfig.Clear();
             DG_PSErrors.Items.Refresh();
