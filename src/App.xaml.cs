@@ -7,11 +7,13 @@ namespace AppV_Manage
         // The start-up arguments, kept for MainWindow's constructor to parse (/S, /R, /? or an .appv path).
         public static string[] CommandLineArguments = new string[0];
 
-        // Runs before StartupUri makes the main window; the splash minimises itself on its timer.
+        // The splash minimises itself on its timer; the process ends when the main window closes.
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             CommandLineArguments = e.Args;
             new SplashScreen1().Show();
+            MainWindow = new MainWindow();
+            MainWindow.Show();
         }
     }
 }
