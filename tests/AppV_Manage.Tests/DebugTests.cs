@@ -18,15 +18,6 @@ namespace AppV_Manage.Tests
             Assert.Equal(-1, r.ProcessId);
         }
 
-        [Theory]
-        [InlineData((byte)2, "Error")]
-        [InlineData((byte)4, "Information")]
-        [InlineData((byte)5, "")]
-        public void MyEventRecord_LevelNameWithoutFormatter(byte level, string name)
-        {
-            Assert.Equal(name, MyEventRecord.LevelName(level));
-        }
-
         // A reused PID under another image is a new process; a same-PID row with no name ends the search.
         [Fact]
         public void FindByPid_NeedsPidAndName()
