@@ -2,7 +2,7 @@ namespace AppV_Manage
 {
     /// <summary>
     /// Display row for one shortcut, flagged bad by the same rules as AnalyzeShortcuts: a file
-    /// name ending in a space, a target containing '%', or a target that is a .cmd, .bat or .reg
+    /// name ending in a space before ".lnk", a target containing '%', or a target that is a .cmd, .bat or .reg
     /// file.
     /// </summary>
     public class Anal_DisplayShortcutRow
@@ -38,7 +38,7 @@ namespace AppV_Manage
             appusermodelid = "AppUserModelId: " + sc.appusermodelid;
             shortcutisbad = "";
 
-            if (sc.file != null && sc.file.EndsWith(" "))
+            if (sc.file != null && sc.file.EndsWith(" .lnk", System.StringComparison.OrdinalIgnoreCase))
             {
                 shortcutisbad_Space_bool = true;
                 shortcutisbad += "Name ends with a space. ";

@@ -33,6 +33,9 @@ namespace AppV_Manage
         public List<String> TheCommand = new List<string>();
         public List<String> TheResult = new List<string>();
 
+        /// <summary>Set by the main window from its own check; a log is changed through runas when false.</summary>
+        public bool IsUserAnAdmin = false;
+
         public List_EventDebugLogName() { }
 
         /// <summary>
@@ -95,8 +98,8 @@ namespace AppV_Manage
 
         /// <summary>
         /// Enables or disables pList[i] with "wevtutil sl /e". /q answers the prompt that
-        /// enabling a debug or analytic log clears it. Changing a log needs an administrator;
-        /// otherwise wevtutil's "Access is denied" is the result.
+        /// enabling a debug or analytic log clears it. Changing a log needs an administrator, so
+        /// for any other user it runs through runas, as ClearEventLog does.
         /// </summary>
         public bool SetEventDebugLogEnablement(int i, bool enable)
         {
@@ -104,8 +107,25 @@ namespace AppV_Manage
             TheResult.Clear();
             try
             {
+                string arguments = "sl \"" + pList[i].Name + "\" /e:" + (enable ? "true" : "false") + " /q";
+                if (IsUserAnAdmin == false)
+                {
+                    // The runas verb only works through the shell, which cannot redirect the
+                    // output, so the exit code is the result.
+                    ProcessStartInfo pi = new ProcessStartInfo("wevtutil.exe", arguments);
+                    pi.Verb = "runas";
+                    pi.UseShellExecute = true;
+                    pi.WindowStyle = ProcessWindowStyle.Hidden;
+                    TheCommand.Add(pi.FileName + " " + pi.Arguments);
+                    using (Process p = Process.Start(pi))
+                    {
+                        p.WaitForExit();
+                        TheResult.Add(p.ExitCode != 0 ? "Exit code " + p.ExitCode.ToString() : "OK");
+                        return p.ExitCode == 0;
+                    }
+                }
                 string output;
-                string errors = RunWevtutil("sl \"" + pList[i].Name + "\" /e:" + (enable ? "true" : "false") + " /q", out output);
+                string errors = RunWevtutil(arguments, out output);
                 string result = errors + output;
                 TheResult.Add(result.Length > 0 ? result : "OK");
                 return errors.Length == 0;

@@ -707,6 +707,7 @@ namespace AppV_Manage
             this.List_ConnectionGroup = new List_ConnectionGroup();
             this.List_ClientPubSvr = new List_ClientPubSvr();
             this.List_EventDebugLogName = new List_EventDebugLogName();
+            this.List_EventDebugLogName.IsUserAnAdmin = IsUserAnAdmin;
             this.List_VirtualProcesses = new List_VirtualProcesses();
             this.List_ClientPendingTasks = new List_ClientPendingTasks();
 

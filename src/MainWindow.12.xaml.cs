@@ -57,7 +57,10 @@ namespace AppV_Manage
             // Naming the thread makes it easy to find in a debugger. Every failure, such as no
             // network or bad XML, is swallowed, so the available versions just keep their old
             // values.
-            Thread.CurrentThread.Name = "Avail Versions Reader";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "Avail Versions Reader";
+            }
             try
             {
                 using (XmlReader reader = XmlReader.Create("http://www.vendor.example//AppV/images/Tools/AppV_Manage/V3/AVM.xml"))
@@ -139,7 +142,10 @@ namespace AppV_Manage
         private void BGEventDebugLogNameGet_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             System.ComponentModel.BackgroundWorker worker = sender as BackgroundWorker;
-            Thread.CurrentThread.Name = "Debug EventLog Enumerator";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "Debug EventLog Enumerator";
+            }
 
             worker.ReportProgress(0);
 
@@ -244,7 +250,10 @@ namespace AppV_Manage
         {
             System.ComponentModel.BackgroundWorker worker = sender as BackgroundWorker;
             string filter = e.Argument as string;
-            Thread.CurrentThread.Name = "Debug EventLog Reader";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "Debug EventLog Reader";
+            }
 
             worker.ReportProgress(0);
 
@@ -284,7 +293,10 @@ namespace AppV_Manage
         {
             System.ComponentModel.BackgroundWorker worker = sender as BackgroundWorker;
 
-            Thread.CurrentThread.Name = "Virtual Process Reader";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "Virtual Process Reader";
+            }
 
             // The previous collection is passed to GetCollection next to the new one.
             // _TVirtualProcessCollection is swapped before the read, so the old list stays

@@ -235,7 +235,7 @@ namespace AppV_Manage
                                                 workingDir += RunMeShortcut.target.Substring(2, (j - 3));
                                                 workingDir += RunMeShortcut.target.Substring(j + 1);
                                             }
-                                            if (!LaunchExternalCmd(false, _TUncPkgCollection[i].Name, _TUncPkgCollection[i].PackageId, _TUncPkgCollection[i].VersionId, workingDir, RunMeShortcut.arguments, null, 0, ""))
+                                            if (!LaunchExternalCmd(false, _TUncPkgCollection[i].Name, _TUncPkgCollection[i].PackageId, _TUncPkgCollection[i].VersionId, "\"" + workingDir + "\"", RunMeShortcut.arguments, null, 0, ""))
                                             {
                                                 LaunchOK = false;
                                             PackageImmediateResult = -2;
@@ -244,7 +244,7 @@ namespace AppV_Manage
                                         // A package with no shortcuts is launched with cmd.exe
                                         // instead, so the launch path is still exercised and a
                                         // failure still yields -2.
-                                        if ((_TUncPkgCollection[i].PkgAppxManifest.manifest.extensions.ShortcutList.Count == 0) && (!LaunchExternalCmd(false, _TUncPkgCollection[i].Name, _TUncPkgCollection[i].PackageId, _TUncPkgCollection[i].VersionId, "cmd.exe", "\"/c time /t", null, 0, "")))
+                                        if ((_TUncPkgCollection[i].PkgAppxManifest.manifest.extensions.ShortcutList.Count == 0) && (!LaunchExternalCmd(false, _TUncPkgCollection[i].Name, _TUncPkgCollection[i].PackageId, _TUncPkgCollection[i].VersionId, "cmd.exe", "\"/c time /t\"", null, 0, "")))
                                         {
                                             LaunchOK = false;
                                             PackageImmediateResult = -2;
@@ -610,6 +610,9 @@ namespace AppV_Manage
         /// </summary>
         private void GetEventsInBackground()
         {
+            // Called from a worker thread (the command-line run), the worker is started on the
+            // window's thread, so that its progress reaches the window's controls from there.
+            if (!Dispatcher.CheckAccess()) { Dispatcher.BeginInvoke(new Action(GetEventsInBackground)); return; }
             // The method returns if a read is already running. Otherwise a new worker is always
             // created, whichever branch runs.
             if (BGEventRdr_BackgroundWorker == null) { BGEventRdr_BackgroundWorker = new BackgroundWorker(); }
@@ -635,7 +638,10 @@ namespace AppV_Manage
 
             worker.ReportProgress(0);
 
-            System.Threading.Thread.CurrentThread.Name = "Event Reader";
+            if ((System.Threading.Thread.CurrentThread.Name == null) || (System.Threading.Thread.CurrentThread.Name.Length == 0))
+            {
+                System.Threading.Thread.CurrentThread.Name = "Event Reader";
+            }
             // The thread is set to the lowest priority so reading the event logs does not slow the
             // UI.
             System.Threading.Thread.CurrentThread.Priority = System.Threading.ThreadPriority.Lowest;
@@ -776,7 +782,10 @@ namespace AppV_Manage
         private void BGCCfgRdr_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = sender as BackgroundWorker;  // this is the magic line found that allows for a progress bar
-            System.Threading.Thread.CurrentThread.Name = "Client Config Reader";
+            if ((System.Threading.Thread.CurrentThread.Name == null) || (System.Threading.Thread.CurrentThread.Name.Length == 0))
+            {
+                System.Threading.Thread.CurrentThread.Name = "Client Config Reader";
+            }
             worker.ReportProgress(0);
             _TClientConfigCollection = new ObservableCollection<ClientConfigItem>();
             _TClientRunVirtualCollection = new ObservableCollection<RunVirtualEntry>();
@@ -889,7 +898,10 @@ namespace AppV_Manage
         private void BGCPending_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = sender as BackgroundWorker;  // this is the magic line found that allows for a progress bar
-            System.Threading.Thread.CurrentThread.Name = "Client Pending Reader";
+            if ((System.Threading.Thread.CurrentThread.Name == null) || (System.Threading.Thread.CurrentThread.Name.Length == 0))
+            {
+                System.Threading.Thread.CurrentThread.Name = "Client Pending Reader";
+            }
             worker.ReportProgress(0);
             List_ClientPendingTasks.GetCollection(worker, 0, 100);
             worker.ReportProgress(100);

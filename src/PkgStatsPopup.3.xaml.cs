@@ -756,7 +756,7 @@ namespace AppV_Manage
             if (stayhiddden == true)
             {
                 DisplayBigFix(p);
-                GenerateTheBigFixScript(false, true);
+                GenerateTheBigFixScript(true, true);
             }
 
         }

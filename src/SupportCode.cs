@@ -290,6 +290,7 @@ namespace AppV_Manage
                                                 appvFile.DisplayName = appvFile.PkgAppxManifest.manifest.properties.DisplayName;
                                                 appvFile.PackageId = appvFile.PkgAppxManifest.manifest.identity.PackageId;
                                                 appvFile.VersionId = appvFile.PkgAppxManifest.manifest.identity.VersionId;
+                                                appvFile.Version = appvFile.PkgAppxManifest.manifest.identity.Version;
 
                                                 // A manifest that declares no applications leaves
                                                 // the list null, which is counted as 0.

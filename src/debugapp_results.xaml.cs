@@ -922,7 +922,10 @@ namespace AppV_Manage
             string eventName = e.Argument as string;
 
             BackgroundWorker worker = sender as BackgroundWorker;
-            Thread.CurrentThread.Name = "ETWReaderKernelProcs";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "ETWReaderKernelProcs";
+            }
 
             MainWindow.DumpToTextLog(29, "ETWTraceInBackground_DoWork_ProcsKernel: pre new trace session");
             // The kernel provider is enabled through the session with this fixed kernel session
@@ -1518,7 +1521,10 @@ namespace AppV_Manage
             string eventName = e.Argument as string;
 
             BackgroundWorker worker = sender as BackgroundWorker;
-            Thread.CurrentThread.Name = "ETWReaderAPPS";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "ETWReaderAPPS";
+            }
             try
             {
                 // The query skips level 0 entries; every other level is read.
@@ -1677,7 +1683,10 @@ namespace AppV_Manage
             int count = 0;
 
             BackgroundWorker worker = sender as BackgroundWorker;
-            Thread.CurrentThread.Name = "ETWReaderUser";
+            if ((Thread.CurrentThread.Name == null) || (Thread.CurrentThread.Name.Length == 0))
+            {
+                Thread.CurrentThread.Name = "ETWReaderUser";
+            }
             myTraceEventSession_USER = new Microsoft.Diagnostics.Tracing.Session.TraceEventSession("AppV_Manage_TraceUser");
             //----------------------------The Microsoft-AppV-Client-Reporting event for "AppV_Manage_TraceUser".--
             count = ETWTraceInBackground_DoWork_USER_AppvClientReporting(worker, count);

@@ -29,6 +29,9 @@ namespace Depends4Net.Types
         public string Location { get; }
         /// <summary>The runtime the assembly was built for, for example "v4.0.30319"; null when not found.</summary>
         public string ImageRuntimeVersion { get; }
+
+        /// <summary>The assembly's full name, or its name where it has none; a grid cell shows it.</summary>
+        public override string ToString() { return AssemblyName != null ? AssemblyName.FullName : Name; }
     }
 
     /// <summary>Lists a .NET file and the assemblies it references.</summary>

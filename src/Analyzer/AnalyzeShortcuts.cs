@@ -33,9 +33,9 @@ namespace AppV_Manage.Analyzer
                 {
                     foreach (AppVManifest.Shortcut thisshort in shortlist)
                     {
-                        // Only a trailing space in the file name is flagged; leading spaces are
-                        // not.
-                        if (thisshort.file.EndsWith(" "))
+                        // Only a trailing space in the name before ".lnk" is flagged; leading
+                        // spaces are not.
+                        if (thisshort.file.EndsWith(" .lnk", StringComparison.OrdinalIgnoreCase))
                             HasABadShortcut_Space = true;
                         if (thisshort.target.Contains("%"))
                             HasABadShortcut_Pct = true;

@@ -62,7 +62,7 @@ namespace AppV_Manage.Tests
             {
                 PkgItem p = Package(path);
                 var x = p.PkgAppxManifest.manifest.extensions;
-                x.ShortcutList.Add(new Shortcut { file = "[{Common Programs}]\\Contoso\\Setup.lnk", target = "[{AppVPackageRoot}]\\Scripts\\setup.cmd" });
+                x.ShortcutList.Add(new Shortcut { file = "[{Common Programs}]\\Contoso\\Setup .lnk", target = "[{AppVPackageRoot}]\\Scripts\\setup.cmd" });
                 x.ComObjectlist[0].AppIdList.Add(new ComAppId { name = "Notes.exe" });
                 var issues = new Analyze_IssueTracking();
 
@@ -76,11 +76,12 @@ namespace AppV_Manage.Tests
                 Assert.NotEqual("", new Anal_DisplayApplicationRow(apps.applist[1]).mywarnings);
 
                 var shortcuts = new AnalyzeShortcuts(p, issues);
-                Assert.True(shortcuts.HasABadShortcut_CmdBat);
-                Assert.False(shortcuts.HasABadShortcut_Space || shortcuts.HasABadShortcut_Pct || shortcuts.HasABadShortcut_Reg);
+                // "Notes Helper.lnk" has a space only inside its name; "Setup .lnk" ends in one.
+                Assert.True(shortcuts.HasABadShortcut_CmdBat && shortcuts.HasABadShortcut_Space);
+                Assert.False(shortcuts.HasABadShortcut_Pct || shortcuts.HasABadShortcut_Reg);
                 var rows = x.ShortcutList.Select(s => new Anal_DisplayShortcutRow(s)).ToList();
                 Assert.Equal(new[] { false, false, true }, rows.Select(r => r.shortcutisbadbool));
-                Assert.True(rows[2].shortcutisbad_CmdBat_bool);
+                Assert.True(rows[2].shortcutisbad_CmdBat_bool && rows[2].shortcutisbad_Space_bool);
 
                 Assert.True(new AnalyzeCOM(p, reg, null, issues).HasRemoteDCOM);
 
@@ -102,8 +103,8 @@ namespace AppV_Manage.Tests
 
                 new AnalyzeScripts(p, issues);
 
-                // 23 account, 24 driver, 27 event log, 28 remote DCOM, 30 scripts, 48 .cmd shortcut, 59 PATH.
-                Assert.Equal(new[] { 23, 24, 27, 28, 30, 48, 59 }, Raised(issues));
+                // 4 name ending in a space, 23 account, 24 driver, 27 event log, 28 remote DCOM, 30 scripts, 48 .cmd shortcut, 59 PATH.
+                Assert.Equal(new[] { 4, 23, 24, 27, 28, 30, 48, 59 }, Raised(issues));
             }
             finally { File.Delete(path); }
         }
