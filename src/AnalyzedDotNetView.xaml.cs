@@ -387,12 +387,11 @@ public partial class AnalyzedDotNetView : Window
     /// <summary>
     /// Expects a target shaped like "[{Token}]\rest": the two characters at the front and the two
     /// around "}" are dropped. Example: "[{ProgramFilesX86}]\App\a.exe" becomes
-    /// "Root\VFS\ProgramFilesX86\App\a.exe". A string with no '}' is returned unchanged.
+    /// "Root\VFS\ProgramFilesX86\App\a.exe".
     /// </summary>
     private string TranslateBracketToRootForm(string targetstring)
     {
         var i = targetstring.IndexOf('}');
-        if (i < 0) return targetstring;
         return "Root\\VFS\\" + targetstring.Substring(2, i - 2) + targetstring.Substring(i + 2);
     }
 

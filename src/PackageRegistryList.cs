@@ -114,7 +114,7 @@ namespace AppV_Manage
         /// <summary>
         /// Binary values show as hex bytes and multi-strings joined by "; ".
         /// </summary>
-        public static string ValueToString(object value)
+        private static string ValueToString(object value)
         {
             if (value == null) return "";
             if (value is byte[]) return BitConverter.ToString((byte[])value).Replace("-", " ");

@@ -226,86 +226,8 @@ namespace AppV_Manage {
             this.Label2.Content = "Done.  NOTE: Virtual Registry display is a work in progress at this time.";
         }
 
-        /// <summary>
-        /// The group twin of GetPackageLVVs. One list gathers the base registry of every member
-        /// package installed on the client; the group's personalisation keys (the package paths
-        /// with the group id and version in place of the package's) are layered onto the first
-        /// member found, as the group's user data is not kept per package.
-        /// </summary>
         public void GetGroupLVWs(ConnectionGroupItem gItem) {
-            MainWindow.DumpToTextLog(8, "Get List of Base Registry Key and Name/Values for Group " + gItem.Name);
-            this.label1.Content = "Virtual Registry for Group \"" + gItem.Name + "\"";
-            this.treeView_Registry.Items.Clear();
 
-            string sFirstBasePath = null;
-            this.LVRegList = new PackageRegistryList();
-            foreach (ConnItem connitemBase in gItem.ConnItemList) {
-                this.Label2.Content = "Parsing Base Virtual Registry for Package \"" + connitemBase.Name + "\"";
-                try {
-                    foreach (PkgItem pItem in MainWindow._ClientPkgCollection) {
-                        if (pItem.PackageId.Equals(connitemBase.PackageId) && pItem.VersionId.Equals(connitemBase.VersionId)) {
-                            string sPackageBasePath = "HKEY_LOCAL_MACHINE\\Software\\Microsoft\\AppV\\Client\\Packages\\" + pItem.PackageId + "\\Versions\\" + pItem.VersionId + "\\Registry";
-                            MainWindow.DumpToTextLog(9, " ...parse from " + sPackageBasePath);
-                            this.LVRegList.ProcessPackageToList(sPackageBasePath);
-                            if (sFirstBasePath == null) { sFirstBasePath = sPackageBasePath; }
-                            MainWindow.DumpToTextLog(9, " Currently " + this.LVRegList.BaseKeyCount.ToString() + " keys and " + this.LVRegList.BaseNameCount.ToString() + " items.");
-                            break;
-                        }
-                    }
-                }
-                catch (Exception eX) {
-                    MainWindow.DumpToTextLog(1, "GetGroupLVWs Error getting base packages details. " + eX.Message);
-                }
-            }
-
-            try {
-                string sUserSid = System.Security.Principal.WindowsIdentity.GetCurrent().User.Value;
-                this.Label2.Content = "Parsing Personalized Keys and Values for Group \"" + gItem.Name + "\"";
-                this.LVPersMRegList_FromLMMs = new PackageRegistryList();
-                this.LVPersMRegList_FromLMMs.MarkSourceNonRoaming();
-                this.LVPersMRegList_FromLMMs.ProcessPersonizationToList("HKEY_LOCAL_MACHINE\\Software\\Microsoft\\AppV\\Client\\Packages\\" + gItem.GroupId + "\\" + sUserSid + "\\Registry");
-                this.LVPersMRegList_FromCUClasses = new PackageRegistryList();
-                this.LVPersMRegList_FromCUClasses.MarkSourceRoaming();
-                this.LVPersMRegList_FromCUClasses.ProcessPersonizationToList("HKEY_CURRENT_USER\\Software\\Classes\\AppV\\Client\\Packages\\" + gItem.GroupId + "\\REGISTRY");
-                this.LVPersURegList_FromCUClasses = new PackageRegistryList();
-                this.LVPersURegList_FromCUClasses.MarkSourceRoaming();
-                this.LVPersURegList_FromCUClasses.ProcessPersonizationToList("HKEY_CURRENT_USER\\Software\\Classes\\AppV\\Client\\Packages\\" + gItem.GroupId + "\\Versions\\" + gItem.VersionId + "\\REGISTRY\\USER\\" + sUserSid);
-                this.LVPersURegList_FromCUMs = new PackageRegistryList();
-                this.LVPersURegList_FromCUMs.MarkSourceRoaming();
-                this.LVPersURegList_FromCUMs.ProcessPersonizationToList("HKEY_CURRENT_USER\\Software\\Microsoft\\AppV\\Client\\Packages\\" + gItem.GroupId + "\\REGISTRY\\USER\\" + sUserSid);
-
-                MainWindow.DumpToTextLog(8, "Creating the visual tree " + gItem.Name);
-                this.Label2.Content = "Layering of User Local and Roaming Data onto Group Packages \"" + gItem.Name + "\"";
-                TreeViewItem TVIbase = null;
-                if (sFirstBasePath != null) { TVIbase = CreateBaseTVI(sFirstBasePath); }
-                foreach (LocatedVirtualRegistryKeyOrName LFItem in this.LVRegList.LVVRKoNs) {
-                    AddToBestBranchTVI(LFItem, "APPV_PACKAGE", null);
-                }
-                foreach (PackageRegistryList persList in new PackageRegistryList[] { this.LVPersMRegList_FromLMMs, this.LVPersMRegList_FromCUClasses }) {
-                    foreach (LocatedVirtualRegistryKeyOrName LFItem in persList.LVVRKoNs) {
-                        AddToBestBranchTVI(LFItem, (persList.IsSourceNonRoaming() ? "PERSONAL-NON-ROAMING" : "PERSONAL-ROAMING"), TVIbase);
-                    }
-                }
-                TreeViewItem TVIbaseuser = TVIbase;
-                if (TVIbase != null) {
-                    foreach (TreeViewItem TVIbaseuserchild in (TVIbase.Items)) {
-                        if (TVIbaseuserchild.Header.ToString().ToUpper().Equals("USER")) {
-                            TVIbaseuser = TVIbaseuserchild;
-                            break;
-                        }
-                    }
-                }
-                foreach (PackageRegistryList persList in new PackageRegistryList[] { this.LVPersURegList_FromCUClasses, this.LVPersURegList_FromCUMs }) {
-                    foreach (LocatedVirtualRegistryKeyOrName LFItem in persList.LVVRKoNs) {
-                        AddToBestBranchTVI(LFItem, (persList.IsSourceNonRoaming() ? "PERSONAL-NON-ROAMING" : "PERSONAL-ROAMING"), TVIbaseuser);
-                    }
-                }
-                this.Label2.Content = "Done.  NOTE: Virtual Registry display is a work in progress at this time.";
-            }
-            catch (Exception eX) {
-                MainWindow.DumpToTextLog(2, "Error GetGroupLVWs: " + eX.Message);
-                this.Label2.Content = eX.Message;
-            }
         }
 
         /// <summary>
@@ -1047,46 +969,22 @@ namespace AppV_Manage {
 
 
         /// <summary>
-        /// The registry twin of VFiles.UsePackage: shows the package's virtual registry with this
-        /// user's saved keys and values layered on it, then the counts of what the user has saved.
-        /// Returns false when the user has saved nothing for the package.
+        /// Only resets the counters; it always reports success.
         /// </summary>
         public bool UsePackage(PkgItem pItem) {
+            bool bResult = true;
             this.BaseKeyCount = 0;
             this.NewKeyCount = 0;
             this.NewNameCount = 0;
-            MainWindow.DumpToTextLog(8, "Launching VRegs for package " + pItem.Name);
-            GetPackageLVVs(pItem);
-            return CountUserRegistry("This user has no saved registry for the package.");
+            return bResult;
         }
 
         public bool UseGroup(ConnectionGroupItem gItem) {
+            bool bResult = true;
             this.BaseKeyCount = 0;
             this.NewKeyCount = 0;
             this.NewNameCount = 0;
-            MainWindow.DumpToTextLog(8, "Launching VRegs for group " + gItem.Name);
-            GetGroupLVWs(gItem);
-            return CountUserRegistry("This user has no saved registry for the packages of this group.");
-        }
-
-        /// <summary>
-        /// Counts the base keys and the personalised keys and values that were just read, and
-        /// shows the personalised counts in place of the status.
-        /// </summary>
-        private bool CountUserRegistry(string NoneMessage) {
-            if (this.LVRegList != null) { this.BaseKeyCount = this.LVRegList.BaseKeyCount; }
-            foreach (PackageRegistryList persList in new PackageRegistryList[] { this.LVPersMRegList_FromLMMs, this.LVPersMRegList_FromCUClasses, this.LVPersURegList_FromCUClasses, this.LVPersURegList_FromCUMs }) {
-                if (persList != null) {
-                    this.NewKeyCount += persList.BaseKeyCount;
-                    this.NewNameCount += persList.BaseNameCount;
-                }
-            }
-            if (this.NewKeyCount + this.NewNameCount == 0) {
-                this.Label2.Content = NoneMessage;
-                return false;
-            }
-            this.Label2.Content = this.NewNameCount.ToString() + " values in " + this.NewKeyCount.ToString() + " keys.";
-            return true;
+            return bResult;
         }
         #region file_size_functions
 

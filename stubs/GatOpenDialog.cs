@@ -1,6 +1,6 @@
 // Stand-in for Gat.Controls.OpenDialogView / OpenDialogViewModel (a folder and file chooser from a
 // library no registry serves). Only the members the program calls are here; Show() hands on to the
-// Windows Forms folder dialog (IsDirectoryChooser) or file dialog.
+// Windows Forms folder dialog, as its only caller always sets IsDirectoryChooser.
 using System.Windows.Forms;
 
 namespace Gat.Controls
@@ -33,28 +33,16 @@ namespace Gat.Controls
         public OpenDialogItem SelectedFolder { get; private set; }
         public OpenDialogItem SelectedFile { get; private set; }
 
-        /// <summary>Shows the dialog; true when the user chose a folder or file.</summary>
+        /// <summary>Shows the folder dialog; true when the user chose a folder. No file is ever chosen.</summary>
         public bool? Show()
         {
             SelectedFolder = null;
             SelectedFile = null;
-            if (IsDirectoryChooser)
+            using (var dialog = new FolderBrowserDialog { Description = Caption, SelectedPath = InitialFolder ?? "" })
             {
-                using (var dialog = new FolderBrowserDialog { Description = Caption, SelectedPath = InitialFolder ?? "" })
-                {
-                    if (dialog.ShowDialog() != DialogResult.OK)
-                        return false;
-                    SelectedFolder = new OpenDialogItem(dialog.SelectedPath);
-                }
-            }
-            else
-            {
-                using (var dialog = new OpenFileDialog { Title = Caption, InitialDirectory = InitialFolder ?? "" })
-                {
-                    if (dialog.ShowDialog() != DialogResult.OK)
-                        return false;
-                    SelectedFile = new OpenDialogItem(dialog.FileName);
-                }
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return false;
+                SelectedFolder = new OpenDialogItem(dialog.SelectedPath);
             }
             return true;
         }

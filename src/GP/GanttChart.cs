@@ -1,30 +1,17 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
 
 namespace AppV_Manage.GP
 {
     /// <summary>
     /// Timeline of GanttTaskItem bars, one row per item. A GanttTaskItem is a Panel with nothing
-    /// in it, so it is shown through the item template (a rounded bar in its colour, placed by
-    /// its margins, with its name and tooltip) rather than as its own container.
+    /// in it, so it is shown through the item template that debugapp_results.xaml gives the chart
+    /// (a rounded bar in its colour, placed by its margins, with its name and tooltip) rather
+    /// than as its own container.
     /// </summary>
     public class GanttChart : ItemsControl
     {
-        public GanttChart()
-        {
-            Template = (ControlTemplate)XamlReader.Parse(
-                "<ControlTemplate TargetType='ItemsControl' xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'>" +
-                "<ScrollViewer VerticalScrollBarVisibility='Auto' HorizontalScrollBarVisibility='Disabled'><ItemsPresenter/></ScrollViewer></ControlTemplate>");
-            ItemTemplate = (DataTemplate)XamlReader.Parse(
-                "<DataTemplate xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'>" +
-                "<Border Height='18' CornerRadius='6' Margin='{Binding Margins}' ToolTip='{Binding TooltipDisplay}'>" +
-                "<Border.Background><SolidColorBrush Color='{Binding BgColor}'/></Border.Background>" +
-                "<TextBlock Text='{Binding DisplayName}' Foreground='White' Margin='6,0' VerticalAlignment='Center' TextTrimming='CharacterEllipsis'/>" +
-                "</Border></DataTemplate>");
-        }
-
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
             return false;

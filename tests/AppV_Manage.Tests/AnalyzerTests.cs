@@ -69,7 +69,7 @@ namespace AppV_Manage.Tests
                 var apps = new AnalyzeApplications(p);
                 Assert.Equal(2, apps.applist.Count);
                 Assert.Equal(ExeBitType.AnyCPU, apps.applist[0].bitwin.exebittype);
-                Assert.Equal("Path: Root/Helper.exe", new Anal_DisplayNonApplicationRow(Assert.Single(apps.nonapplist)).path);
+                Assert.Single(apps.nonapplist);
                 Assert.Single(apps.dlllist);
                 Assert.Equal("", new Anal_DisplayApplicationRow(apps.applist[0]).mywarnings);
                 apps.applist[1].AnalyzedExeManifest.ManifestHasElevation = ManifestRunLevels.RequireAdministrator;

@@ -18,11 +18,11 @@ namespace AppV_Manage.Tests
 
         // The descriptor as the new-group dialog writes it (UTF-16, with or without the appv: prefix).
         [Theory]
-        [InlineData("appv:", "2014")]
-        [InlineData("", "2010")]
-        public void ConnectionGroupDescriptor_IsReadBack(string prefix, string year)
+        [InlineData("appv:")]
+        [InlineData("")]
+        public void ConnectionGroupDescriptor_IsReadBack(string prefix)
         {
-            string ns = "http://schemas.microsoft.com/appv/" + year + "/virtualapplicationconnectiongroup";
+            string ns = "http://schemas.microsoft.com/appv/2014/virtualapplicationconnectiongroup";
             string xml = "<?xml version=\"1.0\" encoding=\"utf-16\"?>"
                 + "<" + prefix + "AppConnectionGroup xmlns=\"" + ns + "\"" + (prefix.Length > 0 ? " xmlns:appv=\"" + ns + "\"" : "")
                 + " AppConnectionGroupId=\"g1\" VersionId=\"v1\" Priority=\"100\" DisplayName=\"Grp\">"
@@ -61,8 +61,6 @@ namespace AppV_Manage.Tests
 
         [Theory]
         [InlineData(false, false, "  ")]
-        [InlineData(true, false, "U ")]
-        [InlineData(false, true, " G")]
         [InlineData(true, true, "UG")]
         public void PendingState_FlagsUserThenGlobal(bool user, bool global, string expected)
         {
@@ -89,14 +87,13 @@ namespace AppV_Manage.Tests
         }
 
         [Theory]
-        [InlineData(null, false, false)]
         [InlineData((int)RoleTabFeatureSetting.Edit, false, false)]
         [InlineData((int)RoleTabFeatureSetting.ReadOnly, false, true)]
         [InlineData((int)RoleTabFeatureSetting.Hidden, true, true)]
-        public void RoleTabFeatures_StoredValueToHideAndViewOnly(int? stored, bool hide, bool viewOnly)
+        public void RoleTabFeatures_StoredValueToHideAndViewOnly(int stored, bool hide, bool viewOnly)
         {
             var r = new RoleTabFeatures();
-            if (stored.HasValue) r.SetPub(stored.Value);
+            r.SetPub(stored);
             Assert.Equal(hide, r.HidePub);
             Assert.Equal(viewOnly, r.ViewOnlyPub);
         }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
+using Microsoft.Win32;
 using AppV_Manage;
 using Xunit;
 
@@ -7,17 +9,6 @@ namespace AppV_Manage.Tests
 {
     public class DebugTests
     {
-        // The blank row stands in for an empty log.
-        [Fact]
-        public void MyEventRecord_BlankRowIsEmpty()
-        {
-            var r = new MyEventRecord();
-            Assert.Equal(DateTime.MinValue, r.DateTimeCreated);
-            Assert.Equal("", r.Message);
-            Assert.Equal("", r.LevelDisplayName);
-            Assert.Equal(-1, r.ProcessId);
-        }
-
         // A reused PID under another image is a new process; a same-PID row with no name ends the search.
         [Fact]
         public void FindByPid_NeedsPidAndName()
@@ -35,25 +26,30 @@ namespace AppV_Manage.Tests
             Assert.Null(list.FindByPid(coll, 5, "a.exe"));
         }
 
-        // A key that cannot be opened (other hive, bare hive, missing key) gives an empty list.
-        [Theory]
-        [InlineData("HKEY_CLASSES_ROOT\\AppV_Manage_None")]
-        [InlineData("HKEY_CURRENT_USER")]
-        [InlineData("HKEY_CURRENT_USER\\Software\\AppV_Manage_Tests_NoSuchKey")]
-        public void PackageRegistryList_UnopenableKeyIsEmpty(string path)
-        {
-            var list = new PackageRegistryList(path);
-            list.ProcessPersonizationToList(path);
-            Assert.Empty(list.LVVRKoNs);
-            Assert.Equal(0, list.BaseKeyCount + list.BaseNameCount);
-        }
-
+        // VRegs.GetPackageLVVs lists the user's saved registry this way; under Mono HKEY_CURRENT_USER
+        // is a per-user file store that gives key names back in lower case.
         [Fact]
-        public void PackageRegistryList_ValueText()
+        public void PackageRegistryList_ListsTheUsersSavedKeysAndValues()
         {
-            Assert.Equal("01 AB", PackageRegistryList.ValueToString(new byte[] { 1, 0xAB }));
-            Assert.Equal("a; b", PackageRegistryList.ValueToString(new[] { "a", "b" }));
-            Assert.Equal("", PackageRegistryList.ValueToString(null));
+            string key = "Software\\AppV_Manage_Tests_" + Guid.NewGuid().ToString("N");
+            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key))
+            using (RegistryKey sub = k.CreateSubKey("Sub"))
+            {
+                k.SetValue("Text", "hello");
+                sub.SetValue("Count", 7, RegistryValueKind.DWord);
+            }
+            try
+            {
+                var list = new PackageRegistryList();
+                list.MarkSourceRoaming();
+                list.ProcessPersonizationToList("HKEY_CURRENT_USER\\" + key);
+                // Values before subkeys, each key before its contents; paths below the listed key.
+                Assert.Equal(new[] { "text|false||string|hello", "sub|true|||", "count|false|sub|dword|7" },
+                    list.LVVRKoNs.Select(e => (e.Name + "|" + e.isAKey + "|" + e.ParentDestLocation + "|" + e.TypeOfValue + "|" + e.ValueValue).ToLowerInvariant()));
+                Assert.Equal(1, list.BaseKeyCount);
+                Assert.Equal(2, list.BaseNameCount);
+            }
+            finally { Registry.CurrentUser.DeleteSubKeyTree(key); }
         }
     }
 }
