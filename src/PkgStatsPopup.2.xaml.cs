@@ -524,7 +524,7 @@ namespace AppV_Manage
                 Nullable<bool> result = dlg.ShowDialog();
                 if (result == true)
                 {
-                    SaveTheBigFixScriptFile_Passive(dlg.FileName, true, Script_ShortcutFix, Script_AppCapabilitiesFix, Script_AppPathFixup, Script_PathToAppPathFixup, Script_ServiceAccounts, Script_Policies, Script_InstallerCacheFix, Script_DotNetFix);
+                    SaveTheBigFixScriptFile_Passive(dlg.FileName, ForUserPub, Script_ShortcutFix, Script_AppCapabilitiesFix, Script_AppPathFixup, Script_PathToAppPathFixup, Script_ServiceAccounts, Script_Policies, Script_InstallerCacheFix, Script_DotNetFix);
                 }
             }
             else
