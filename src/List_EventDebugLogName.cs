@@ -107,25 +107,8 @@ namespace AppV_Manage
             TheResult.Clear();
             try
             {
-                string arguments = "sl \"" + pList[i].Name + "\" /e:" + (enable ? "true" : "false") + " /q";
-                if (IsUserAnAdmin == false)
-                {
-                    // The runas verb only works through the shell, which cannot redirect the
-                    // output, so the exit code is the result.
-                    ProcessStartInfo pi = new ProcessStartInfo("wevtutil.exe", arguments);
-                    pi.Verb = "runas";
-                    pi.UseShellExecute = true;
-                    pi.WindowStyle = ProcessWindowStyle.Hidden;
-                    TheCommand.Add(pi.FileName + " " + pi.Arguments);
-                    using (Process p = Process.Start(pi))
-                    {
-                        p.WaitForExit();
-                        TheResult.Add(p.ExitCode != 0 ? "Exit code " + p.ExitCode.ToString() : "OK");
-                        return p.ExitCode == 0;
-                    }
-                }
                 string output;
-                string errors = RunWevtutil(arguments, out output);
+                string errors = RunWevtutil("sl \"" + pList[i].Name + "\" /e:" + (enable ? "true" : "false") + " /q", out output, IsUserAnAdmin == false);
                 string result = errors + output;
                 TheResult.Add(result.Length > 0 ? result : "OK");
                 return errors.Length == 0;
@@ -140,17 +123,30 @@ namespace AppV_Manage
 
         /// <summary>
         /// Runs wevtutil hidden, records the command line in TheCommand, and returns what it wrote
-        /// to standard error (empty on success), with standard output in output.
+        /// to standard error (empty on success), with standard output in output. With runas it
+        /// runs elevated through the shell, which cannot redirect the output, so a non-zero exit
+        /// code is the error and output is empty.
         /// </summary>
-        private string RunWevtutil(string arguments, out string output)
+        private string RunWevtutil(string arguments, out string output, bool runas = false)
         {
             ProcessStartInfo pi = new ProcessStartInfo("wevtutil.exe", arguments);
+            pi.WindowStyle = ProcessWindowStyle.Hidden;
+            TheCommand.Add(pi.FileName + " " + pi.Arguments);
+            if (runas)
+            {
+                pi.Verb = "runas";
+                pi.UseShellExecute = true;
+                using (Process p = Process.Start(pi))
+                {
+                    p.WaitForExit();
+                    output = "";
+                    return p.ExitCode != 0 ? "Exit code " + p.ExitCode.ToString() : "";
+                }
+            }
             pi.RedirectStandardOutput = true;
             pi.RedirectStandardError = true;
             pi.UseShellExecute = false;
-            pi.WindowStyle = ProcessWindowStyle.Hidden;
             pi.CreateNoWindow = true;
-            TheCommand.Add(pi.FileName + " " + pi.Arguments);
             using (Process p = Process.Start(pi))
             {
                 output = p.StandardOutput.ReadToEnd();
