@@ -94,7 +94,7 @@ namespace AppV_Manage
                                                 if (mysubsubcategory.Length == 0)
                                                     mysubsubcategory = "Type: ";
                                                 else
-                                                    mysubsubcategory = "      ";
+                                                    mysubsubcategory += "      ";
                                                 mysubsubcategory += mytype + "\n";
                                             }
                                         }
@@ -130,7 +130,7 @@ namespace AppV_Manage
                                                 if (mysubsubcategory.Length == 0)
                                                     mysubsubcategory = "Type: ";
                                                 else
-                                                    mysubsubcategory = "      ";
+                                                    mysubsubcategory += "      ";
                                                 mysubsubcategory += mytype + "\n";
                                             }
                                         }
@@ -206,7 +206,7 @@ namespace AppV_Manage
                                                 if (mysubsubcategory.Length == 0)
                                                     mysubsubcategory = "Type: ";
                                                 else
-                                                    mysubsubcategory = "      ";
+                                                    mysubsubcategory += "      ";
                                                 mysubsubcategory += mytype + "\n";
                                             }
                                         }
@@ -240,7 +240,7 @@ namespace AppV_Manage
                                                 if (mysubsubcategory.Length == 0)
                                                     mysubsubcategory = "Type: ";
                                                 else
-                                                    mysubsubcategory = "      ";
+                                                    mysubsubcategory += "      ";
                                                 mysubsubcategory += mytype + "\n";
                                             }
                                         }
