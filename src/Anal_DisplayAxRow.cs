@@ -321,9 +321,6 @@ namespace AppV_Manage
                     bComHasx64 = true;
                 }
 
-                ComAppIds = new List<String>();
-                ComTypeLibraries = new List<string>();
-
             }
             else
             {
