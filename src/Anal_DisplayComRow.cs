@@ -912,29 +912,26 @@ namespace AppV_Manage
 
         /// <summary>
         /// Returns true when the named AppID key, in either the native or the Wow registry, has a
-        /// RemoteServerName value. Names starting with "{" are not looked up in either hive and
-        /// return false. A null appid throws at StartsWith.
+        /// RemoteServerName value. A name or a brace-wrapped GUID is looked up the same way, and a
+        /// null appid finds no key.
         /// </summary>
         public bool Analyze_VAppId_ForDCOMRemoteServer(string appid, RegDatFile RegdFile_SeqNative, RegDatFile RegdFile_SeqWow)
         {
             #region Analyze any AppIds
             if (RegdFile_SeqNative != null)
             {
-                if (!appid.StartsWith("{"))
+                RKey NSAppIdDef = RegdFile_SeqNative.OpenKey("Registry\\Machine\\Software\\Classes\\APPID");
+                if (NSAppIdDef != null)
                 {
-                    RKey NSAppIdDef = RegdFile_SeqNative.OpenKey("Registry\\Machine\\Software\\Classes\\APPID");
-                    if (NSAppIdDef != null)
+                    if (NSAppIdDef.ChildNodes != null)
                     {
-                        if (NSAppIdDef.ChildNodes != null)
+                        RKey NSappID = NSAppIdDef.FindSubkey(appid);
+                        if (NSappID != null)
                         {
-                            RKey NSappID = NSAppIdDef.FindSubkey(appid);
-                            if (NSappID != null)
+                            RValue NSrm = NSappID.FindValueName("RemoteServerName");
+                            if (NSrm != null)
                             {
-                                RValue NSrm = NSappID.FindValueName("RemoteServerName");
-                                if (NSrm != null)
-                                {
-                                    return true;
-                                }
+                                return true;
                             }
                         }
                     }
@@ -944,21 +941,18 @@ namespace AppV_Manage
             // returns at once.
             if (RegdFile_SeqWow != null)
             {
-                if (!appid.StartsWith("{"))
+                RKey WSAppIdDef = RegdFile_SeqWow.OpenKey("Registry\\Machine\\Software\\Classes\\APPID");
+                if (WSAppIdDef != null)
                 {
-                    RKey WSAppIdDef = RegdFile_SeqWow.OpenKey("Registry\\Machine\\Software\\Classes\\APPID");
-                    if (WSAppIdDef != null)
+                    if (WSAppIdDef.ChildNodes != null)
                     {
-                        if (WSAppIdDef.ChildNodes != null)
+                        RKey WSappID = WSAppIdDef.FindSubkey(appid);
+                        if (WSappID != null)
                         {
-                            RKey WSappID = WSAppIdDef.FindSubkey(appid);
-                            if (WSappID != null)
+                            RValue WSrm = WSappID.FindValueName("RemoteServerName");
+                            if (WSrm != null)
                             {
-                                RValue WSrm = WSappID.FindValueName("RemoteServerName");
-                                if (WSrm != null)
-                                {
-                                    return true;
-                                }
+                                return true;
                             }
                         }
                     }
