@@ -111,8 +111,8 @@ public partial class AnalyzedDotNetView : Window
                                 //now the non apps
                                 foreach (var nonapp in analyzedApplications.nonapplist)
                                 {
-                                    // Non-app paths are only upper-cased, not slash- or %-encoded
-                                    // as the app targets are.
+                                    // Non-app paths are archive entry names, already slash- and
+                                    // %-encoded, so they are only upper-cased.
                                     if (compareFileName.EndsWith(nonapp.pathname.ToUpper()))
                                     {
                                         var x64 = 0;
@@ -387,11 +387,12 @@ public partial class AnalyzedDotNetView : Window
     /// <summary>
     /// Expects a target shaped like "[{Token}]\rest": the two characters at the front and the two
     /// around "}" are dropped. Example: "[{ProgramFilesX86}]\App\a.exe" becomes
-    /// "Root\VFS\ProgramFilesX86\App\a.exe".
+    /// "Root\VFS\ProgramFilesX86\App\a.exe", and "[{AppVPackageRoot}]\a.exe" becomes "Root\a.exe".
     /// </summary>
     private string TranslateBracketToRootForm(string targetstring)
     {
         var i = targetstring.IndexOf('}');
+        if (targetstring.Substring(2, i - 2) == "AppVPackageRoot") return "Root" + targetstring.Substring(i + 2);
         return "Root\\VFS\\" + targetstring.Substring(2, i - 2) + targetstring.Substring(i + 2);
     }
 
@@ -406,8 +407,7 @@ public partial class AnalyzedDotNetView : Window
             DG_NonGAC_Detail.ItemsSource = null;
             return;
         }
-        // SelectedIndex is used directly as an index into Items, the collection the grid is bound
-        // to.
-        DG_NonGAC_Detail.ItemsSource = Items[i].DepdendentAssemblies;
+        // SelectedItem is the bound item itself, so the view's sort order does not matter.
+        DG_NonGAC_Detail.ItemsSource = ((AnalyzeDotNetCachedItem)lb.SelectedItem).DepdendentAssemblies;
     }
 }
