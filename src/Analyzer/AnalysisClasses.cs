@@ -136,7 +136,7 @@ namespace AppV_Manage.Analyzer
                                 {
                                     foreach (ACFileAssociation fta in AC64.FileAssociationList)
                                     {
-                                        ftas.Add(new AnalyzedAC_FileAssociation(fta, false));
+                                        ftas.Add(new AnalyzedAC_FileAssociation(fta, true));
                                     }
                                 }
 
@@ -144,7 +144,7 @@ namespace AppV_Manage.Analyzer
                                 {
                                     foreach (ACMimeAssociation ma in AC64.MimeAssociationList)
                                     {
-                                        mimes.Add(new AnalyzedAC_MimeAssociation(ma, false));
+                                        mimes.Add(new AnalyzedAC_MimeAssociation(ma, true));
                                     }
                                 }
 
@@ -152,7 +152,7 @@ namespace AppV_Manage.Analyzer
                                 {
                                     foreach (ACUrlAssociation url in AC64.UrlAssociationList)
                                     {
-                                        urls.Add(new AnalyzedAC_UrlAssociation(url, false));
+                                        urls.Add(new AnalyzedAC_UrlAssociation(url, true));
                                     }
                                 }
                             }
