@@ -168,9 +168,8 @@ namespace AppV_Manage.Analyzer
                     }
                 }
                 rkey = RegdFile_SeqWow.OpenKey(@"Registry\User\Software\Microsoft\Internet Explorer\Explorer Bars");
-                // Because of the ChildNodes check, markers on a childless user key are not
-                // counted.
-                if ((rkey != null) && (rkey.ChildNodes != null) && (rkey != null))
+                // Markers on the user key are counted whether or not it has child keys.
+                if (rkey != null)
                 {
                     if (rkey.KeyHas_OverrideLocal)
                         this._Count_KeyOverrides++;
