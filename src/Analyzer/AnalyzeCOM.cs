@@ -29,7 +29,7 @@ namespace AppV_Manage.Analyzer
                     {
                         // One AppId can only set one flag, but a package with several AppIds can
                         // set both the remote and the local flag.
-                        if (Analyze_VAppId_ForDCOMRemoteServer(ad.name, RegdFile_SeqNative, RegdFile_SeqWow))
+                        if (ad.name != null && Analyze_VAppId_ForDCOMRemoteServer(ad.name, RegdFile_SeqNative, RegdFile_SeqWow))
                             HasRemoteDCOM = true;
                         else
                             HasLocalDCOM = true;
@@ -51,11 +51,13 @@ namespace AppV_Manage.Analyzer
             //AppID format is {4839DDB7-58C2-48F5-8283-E1D1807D0D7D}
             if (RegdFile_SeqNative != null)
             {
-                // For a brace-wrapped GUID the key is opened but its result is not used, so that
-                // form never returns true here.
+                // A brace-wrapped GUID is opened directly under Classes\APPID and checked for a
+                // remote server value.
                 if (appid.StartsWith("{"))
                 {
-                    RegdFile_SeqNative.OpenKey(@"Registry\Machine\Software\Classes\" + appid);
+                    RKey guidKey = RegdFile_SeqNative.OpenKey(@"Registry\Machine\Software\Classes\APPID\" + appid);
+                    if (guidKey != null && guidKey.FindValueName("RemoteServerName") != null)
+                        return true;
                 }
                 else
                 {
@@ -83,7 +85,9 @@ namespace AppV_Manage.Analyzer
                 // enough.
                 if (appid.StartsWith("{"))
                 {
-                    RegdFile_SeqWow.OpenKey(@"Registry\Machine\Software\Classes\" + appid);
+                    RKey guidKey = RegdFile_SeqWow.OpenKey(@"Registry\Machine\Software\Classes\APPID\" + appid);
+                    if (guidKey != null && guidKey.FindValueName("RemoteServerName") != null)
+                        return true;
                 }
                 else
                 {
