@@ -58,7 +58,7 @@ namespace AppV_Manage.Analyzer
                                     _UDMFDriverNames.Add(zipEntry.Name);
                                 }
                             }
-                            else if (zipEntry.Name.ToUpper().StartsWith("ROOT/VFS/APPVSYSTEM32DRIVERSTORE") || zipEntry.Name.ToUpper().StartsWith("ROOT/VFS/APPVSYSTEM32DRIVERSTORE"))
+                            else if (zipEntry.Name.ToUpper().StartsWith("ROOT/VFS/APPVSYSTEM32DRIVERSTORE") || zipEntry.Name.ToUpper().StartsWith("ROOT/VFS/APPVSYSTEM32DRIVERSSTORE"))
                             {
                                 if (zipEntry.Name.ToUpper().EndsWith(".SYS"))
                                 {
