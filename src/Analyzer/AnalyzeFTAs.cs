@@ -585,10 +585,9 @@ namespace AppV_Manage.Analyzer
             // WOW ones
             if (RegdFile_SeqWow != null)
             {
-                // The WoW section still opens keys from RegdFile_SeqNative, so the WoW file's own
-                // data is not read here. If the native file is null while the WoW file is set,
-                // this throws.
-                RKey ClassesKey = RegdFile_SeqNative.OpenKey(@"Registry\Machine\Software\Wow6432Node\Classes");
+                // The WoW section opens the same Classes keys from RegdFile_SeqWow, as the other
+                // analyzers read that file.
+                RKey ClassesKey = RegdFile_SeqWow.OpenKey(@"Registry\Machine\Software\Classes");
                 if (ClassesKey != null)
                 {
                     if (ClassesKey.ChildNodes != null)
@@ -599,7 +598,7 @@ namespace AppV_Manage.Analyzer
                         }
                     }
                 }
-                RKey UserClassesKey = RegdFile_SeqNative.OpenKey(@"Registry\User\Software\Wow6432Node\Classes");
+                RKey UserClassesKey = RegdFile_SeqWow.OpenKey(@"Registry\User\Software\Classes");
                 if (UserClassesKey != null)
                 {
                     if (UserClassesKey.ChildNodes != null)
