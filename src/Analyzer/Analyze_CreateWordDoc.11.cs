@@ -44,10 +44,10 @@ namespace AppV_Manage.Analyzer
             // one parent. Sharing one instance across the five run property blocks below would
             // make Append throw.
             Word.Color itemColor0 = new Word.Color() { Val = "FFFFFF", ThemeColor = Word.ThemeColorValues.Background1 };
-            Word.Color itemColor1 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Background1 };
-            Word.Color itemColor2 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Background1 };
-            Word.Color itemColor3 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Background1 };
-            Word.Color itemColor4 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Background1 };
+            Word.Color itemColor1 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Text1 };
+            Word.Color itemColor2 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Text1 };
+            Word.Color itemColor3 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Text1 };
+            Word.Color itemColor4 = new Word.Color() { Val = "000000", ThemeColor = Word.ThemeColorValues.Text1 };
             Word.Style s_0 = new Word.Style() { Type = DocumentFormat.OpenXml.Wordprocessing.StyleValues.Table, StyleId = "GridTable4-Accent5" };
             Word.StyleName s_1 = new Word.StyleName() { Val = "Grid Table 4 Accent 5" };
             // The style inherits from "TableNormal", so that style id should also exist in the
