@@ -388,10 +388,10 @@ namespace AppV_Manage.Analyzer
                 foreach (ZipEntry zipfile in zf)
                 {
                     string sName = ReplacePercents(zipfile.Name);
-                    // Substring match on the path. Keeping entries whose segment count is iCount +
+                    // Prefix match on the folder path. Keeping entries whose segment count is iCount +
                     // 1 limits the list to files directly inside the folder. Example:
                     // Root/A/B/x.dll has 4 segments.
-                    if (sName.Contains(sCreate))
+                    if (sName.StartsWith(sCreate + "/", StringComparison.Ordinal))
                     {
                         string[] splitpath = sName.Split('/');
                         if (splitpath.Length == iCount + 1)
