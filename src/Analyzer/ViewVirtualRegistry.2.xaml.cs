@@ -226,9 +226,10 @@ namespace AppV_Manage.Analyzer
                 }
             }
 
-            // The tooltip holds the full path and is the only link between a tree node and its
-            // key. Selection and expansion read it back to call OpenKey.
+            // The tooltip shows the full path, and the tag holds the same path as the link between
+            // a tree node and its key. Selection and expansion read the tag back to call OpenKey.
             tvi.ToolTip = thiskeyname;
+            tvi.Tag = thiskeyname;
             tvi.Expanded += tvi_Expanded;
             // Nodes built with depth left are opened at once, while the last level stays collapsed
             // until the user expands it.
@@ -251,7 +252,7 @@ namespace AppV_Manage.Analyzer
         /// </summary>
         private void TV_ViewVirtualRegistry_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            // If NewValue is a placeholder item, its tooltip is null. The ToString call below then
+            // If NewValue is a placeholder item, its tag is null. The ToString call below then
             // throws, the catch leaves the grid unchanged, and ProcessSelectionExpansion does
             // nothing for that item.
             TreeViewItem TVI = (TreeViewItem)e.NewValue;
@@ -261,7 +262,7 @@ namespace AppV_Manage.Analyzer
                 // Get all detail entries that apply to this key.
                 DetailCollection = new ObservableCollection<RegValuesToDisplay>();
 
-                string thiskeyname = TVI.ToolTip.ToString();
+                string thiskeyname = TVI.Tag.ToString();
                 bool keyfoundinfirsthive = false;
                 // first, open the regdat from RegdFile_SeqNativeCopy.
                 if (RegdFile_SeqNativeCopy != null)
@@ -553,7 +554,7 @@ namespace AppV_Manage.Analyzer
                 {
                     if (((TreeViewItem)sel.Items[0]).Header.ToString().Equals("[Expansion in progress...]"))
                     {
-                        string thiskeyname = sel.ToolTip.ToString();
+                        string thiskeyname = sel.Tag.ToString();
                         bool keyfoundinfirsthive = false;
                         // first, open the regdat from inside the Sequencer's hive.
                         if (RegdFile_SeqNativeCopy != null)
@@ -568,7 +569,7 @@ namespace AppV_Manage.Analyzer
                                     {
                                         // Children are built with depth 1, so each of them again
                                         // gets a placeholder if it has its own subkeys.
-                                        TreeViewItem tvi = ProcessEntry(rk, sel.ToolTip.ToString(), 1);
+                                        TreeViewItem tvi = ProcessEntry(rk, thiskeyname, 1);
                                         sel.Items.Add(tvi);
                                     }
                                 }
@@ -584,7 +585,7 @@ namespace AppV_Manage.Analyzer
                                 {
                                     foreach (RKey rk in k.ChildNodes)
                                     {
-                                        TreeViewItem tvi = ProcessEntry(rk, sel.ToolTip.ToString(), 1);
+                                        TreeViewItem tvi = ProcessEntry(rk, thiskeyname, 1);
                                         sel.Items.Add(tvi);
                                     }
                                     // Only the WoW branch forces the node open. A node filled from
