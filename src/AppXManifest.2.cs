@@ -74,13 +74,14 @@ namespace AppV_Manage
                     manifest.prerequisites.AllOsAreOK = false;
                     manifest.prerequisites.targetOsList.targetsX64.Windows81 = true;
                     break;
-                // Both 10.0 entries are matched here. The x64 one sets a flag that is shared
+                // The 10.0 entries are matched here. The x64 ones set a flag that is shared
                 // between the client and server kinds of that version.
                 case "WINDOWSCLIENT_10.0_X86":
                     manifest.prerequisites.AllOsAreOK = false;
                     manifest.prerequisites.targetOsList.targetsX86.Windows10 = true;
                     break;
                 case "WINDOWSCLIENT_10.0_X64":
+                case "WINDOWSSERVER_10.0_X64":
                     manifest.prerequisites.AllOsAreOK = false;
                     manifest.prerequisites.targetOsList.targetsX64.Windows10Server2016 = true;
                     break;
