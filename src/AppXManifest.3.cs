@@ -948,7 +948,12 @@ namespace AppV_Manage
                                             // ReadElementString throws if the Class element has
                                             // child elements. The catch then drops this class and
                                             // logs it, and the other classes are still collected.
-                                            tclass.value = xC.ReadElementString();
+                                            bool hasValueAttr = xC.GetAttribute("Value") != null;
+                                            string elemText = xC.ReadElementString();
+                                            if (!hasValueAttr)
+                                            {
+                                                tclass.value = elemText;
+                                            }
                                             outclasses.Add(tclass);
                                         }
                                         catch (Exception errmsg)
