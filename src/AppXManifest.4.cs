@@ -689,6 +689,7 @@ namespace AppV_Manage
 
 							case "NAME":
 							case "NOEXPLORERDSTRING":
+							case "NOEXPLORERDWORD":
 							case "NOEXPLORERSWORD":
 								string apiValue;
 								do
@@ -704,6 +705,7 @@ namespace AppV_Manage
 											x64.noexplorerstring = xB.ReadElementContentAsString();
 											break;
 
+										case "NOEXPLORERDWORD":
 										case "NOEXPLORERSWORD":
 											x64.noexplorerdword = xB.ReadElementContentAsString();
 											break;
@@ -741,9 +743,8 @@ namespace AppV_Manage
 		}
 
 		/// <summary>
-		/// Browser extension registration. Unlike the ExplorerBar, ToolBand and BHO parsers, Id has
-		/// no Location look-ahead. The content read leaves the reader on the next node, and the
-		/// Read at the top of the loop moves on from there.
+		/// Browser extension registration. Like the ExplorerBar, ToolBand and BHO parsers, Id uses
+		/// the Location look-ahead, because the content read leaves the reader on the next node.
 		/// </summary>
 		private AppVManifest.BPL_Registration ParseABplBe( XmlReader xB )
 		{
@@ -762,6 +763,8 @@ namespace AppV_Manage
 
 							case "ID":
 								bpl.BrowserExtension.id = xB.ReadElementContentAsString();
+								if ( ElementStripAndUpper( xB.Name ).Equals( "LOCATION" ) )
+									bpl.BrowserExtension.location = ParseABplBeLocation( xB.ReadSubtree() );
 								break;
 
 							case "LOCATION":
@@ -1131,9 +1134,11 @@ namespace AppV_Manage
 								break;
 
 							case "ID":
-								// The content read leaves the reader on the next node, and the
-								// loop's Read then moves from there.
+								// The content read leaves the reader on the next node, so a
+								// Location start tag there is handled here.
 								bpl.BrowserContextMenu.id = xB.ReadElementContentAsString();
+								if ( ElementStripAndUpper( xB.Name ).Equals( "LOCATION" ) )
+									bpl.BrowserContextMenu.location = ParseABplBcmLocation( xB.ReadSubtree() );
 								break;
 
 							case "LOCATION":
