@@ -888,8 +888,11 @@ namespace AppV_Manage
             // and also Name and RunAs child elements.
             AppVManifest.ComAppId id = new AppVManifest.ComAppId();
 
-            while (xC.Read())
+            // Set when the reader already rests on an element that still has to be handled.
+            bool Stay = false;
+            while (Stay || xC.Read())
             {
+                Stay = false;
                 switch (xC.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -961,6 +964,8 @@ namespace AppV_Manage
                             // ReadContentAsString joins adjacent text content and moves the reader
                             // past it.
                             id.appid = xC.ReadContentAsString();
+                            // A child element right after the text is handled without another Read.
+                            Stay = (xC.NodeType == XmlNodeType.Element);
                         }
                         catch (Exception e)
                         {
