@@ -123,9 +123,9 @@ namespace AppV_Manage
         }
 
         /// <summary>
-        /// Returns the text of the last inner Name element in the subtree, or null when none is
-        /// found. The outer Name start tag is read first and falls to the default branch, so it is
-        /// logged as unknown. A plain Name with text and no child element leaves the result null.
+        /// Returns the text of the last inner Name element in the subtree, or the outer Name's own
+        /// text when there is no inner Name, or null when neither is found. The outer Name start
+        /// tag is the subtree root and is skipped without reading its content.
         /// </summary>
         private string ParseAComNameAsString(XmlReader xC)
         {
@@ -138,6 +138,10 @@ namespace AppV_Manage
                         switch (ElementStripAndUpper(xC.Name))
                         {
                             case "NAME":
+                                if (xC.Depth == 0)
+                                {
+                                    break;
+                                }
                                
                                 try
                                 {
@@ -159,6 +163,12 @@ namespace AppV_Manage
                     case XmlNodeType.Whitespace:
                         break;
                     case XmlNodeType.EndElement:
+                        break;
+                    case XmlNodeType.Text:
+                        if (xC.Depth == 1 && rString == null)
+                        {
+                            rString = xC.Value;
+                        }
                         break;
                     default:
                         Unknown4DebugType(xC.NodeType.ToString());
@@ -1287,6 +1297,14 @@ namespace AppV_Manage
                         switch (ElementStripAndUpper(xF.Name))
                         {
                             case "FILEEXTENSION":
+                                try
+                                {
+                                    fta.fileextension.mimeassociation = xF.GetAttribute("MimeAssociation");
+                                }
+                                catch (Exception eE)
+                                {
+                                    ManifestDebugToLog(10, "AppXManifest:FTA MimeAssociation ERR=" + eE.Message);
+                                }
                                 break;
                             case "PERCEIVEDTYPE":
                             case "NAME":
@@ -1296,6 +1314,7 @@ namespace AppV_Manage
                             case "PROGIDSHELLNEW":
                             case "CLASSID":
                             case "OPENWITHPROGIDS":
+                            case "OPENWITHLIST":
                             case "SHELLNEW":
                                 // Reading one child leaves the reader on the next sibling, so a
                                 // run of children is handled in one pass of this loop.
