@@ -1206,10 +1206,14 @@ namespace AppV_Manage
                                     {
                                         try
                                         {
-                                            // Moves past the TargetOS element, so the next Read
-                                            // starts after its end tag.
-                                            string p = xP.ReadElementContentAsString();
-                                            ParseThisOS(p);
+                                            // Moves past the TargetOS element. A TargetOS that
+                                            // follows directly is read here too, because the next
+                                            // Read would step over it.
+                                            do
+                                            {
+                                                string p = xP.ReadElementContentAsString();
+                                                ParseThisOS(p);
+                                            } while (xP.NodeType == XmlNodeType.Element && ElementStripAndUpper(xP.Name) == "TARGETOS");
                                         }
                                         catch (Exception ex)
                                         {
