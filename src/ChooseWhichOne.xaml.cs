@@ -57,7 +57,8 @@ namespace AppV_Manage
         {
             // Process data entry 
             int rowindex = this.DG_OfSomethings.SelectedIndex;
-            // With no row selected, rowindex is -1 and this indexer throws.
+            // With no row selected, rowindex is -1 and the dialog stays open.
+            if (rowindex < 0) return;
             ClassOfGroupsAndPackages thepoi = (ClassOfGroupsAndPackages)this.DG_OfSomethings.Items[rowindex];
             // The grid row is matched back to the collection by Name and GroupOrPackage, so the
             // first duplicate pair wins.
