@@ -5,7 +5,7 @@ using System.IO;
 namespace AppV_Manage
     {
     /// <summary>
-    /// Parses package file-system metadata XML once, in the constructor. It keeps the Root and Long
+    /// Parses package file-system metadata XML once, in the constructor. It keeps the Root and Short
     /// attributes of the FileSystem element and counts the empty and opaque directory entries.
     /// </summary>
     class FileSystemMetadata
@@ -50,7 +50,7 @@ namespace AppV_Manage
                                                 if (reader.HasAttributes)
                                                     {
                                                     PVAD_Long = reader.GetAttribute("Root");
-                                                    PVAD_Short = reader.GetAttribute("Long");
+                                                    PVAD_Short = reader.GetAttribute("Short");
                                                     }
                                                 break;
 
