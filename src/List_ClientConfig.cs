@@ -29,6 +29,7 @@ namespace AppV_Manage
             bool retVal = true;
             string runpath, runpath2;
             Microsoft.Win32.RegistryKey pthKey;
+            Runspace myrunSpace = null;
 
             try
                 {
@@ -37,7 +38,7 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(8, "Begin Client Config Collection");
 
 
-                Runspace myrunSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                myrunSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                 myrunSpace.Open();
 
                 // The optional script runs first in the same runspace and its output is discarded.
@@ -130,6 +131,11 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(1, "ClientConfig ERROR = " + e1.Message);
                 TheResult = e1.Message;
                 retVal = false;
+                }
+            finally
+                {
+                if (myrunSpace != null)
+                    myrunSpace.Dispose();
                 }
 
 
