@@ -62,6 +62,7 @@ namespace AppV_Manage
         public bool GetCollection(ObservableCollection<PubSvrItem> coll, string invokestring, BackgroundWorker worker, int curr, int max)
         {
             bool retval = true;
+            Runspace rs = null;
 
             try
             {
@@ -70,7 +71,7 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(8, "Begin Client PubSvr Collection");
 
                 // Create a set of commands to execute.
-                Runspace rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                 rs.Open();
 
                 if (invokestring != null)
@@ -246,6 +247,13 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(1, "ClientPubSvrs ERROR = " + er.Message);
                 TheResult = er.Message;
                 retval = false;
+            }
+            finally
+            {
+                if (rs != null)
+                {
+                    rs.Dispose();
+                }
             }
 
             worker.ReportProgress(max);
