@@ -133,6 +133,7 @@ namespace AppV_Manage
 
             TheCommand = new List<string>();
             TheResult = new List<string>();
+            Runspace rs = null;
 
             try
             {
@@ -141,7 +142,7 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(8, "Begin ConnectionGroup Collection");
 
                 // Create a set of commands to execute.
-                Runspace rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                 rs.Open();
 
                 if (invokestring != null)
@@ -333,6 +334,13 @@ namespace AppV_Manage
 
                 retval = false;
             }
+            finally
+            {
+                if (rs != null)
+                {
+                    rs.Dispose();
+                }
+            }
 
             worker.ReportProgress(max);
 
@@ -455,13 +463,14 @@ namespace AppV_Manage
         {
             string cString = "";
             Collection<PSObject> results = new Collection<PSObject>();
+            Runspace rs = null;
 
             try
             {
 
                 // Create a runspace to execute the commands
                 // and add PowerShell Script ot the pipeline.
-                Runspace rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                 rs.Open();
 
                 if (invokestring != null)
@@ -497,6 +506,13 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(1, "ConnectionGroup Member ERROR = " + er.Message);
                 TheCommand.Add(cString);
                 TheResult.Add(er.Message);
+            }
+            finally
+            {
+                if (rs != null)
+                {
+                    rs.Dispose();
+                }
             }
 
             return results;
