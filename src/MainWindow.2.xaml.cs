@@ -384,9 +384,9 @@ namespace AppV_Manage
 		}
 		private void Launch_KasperskyInternet_FolderScan(string foldername)
 		{
-			// The folder is appended unquoted, so a path with spaces reaches avp.exe as several
-			// arguments.
-			string args = " SCAN  /i4 /fa /RA:AppVManage_LastScan.log " + foldername;
+			// The folder is appended in quotes, so a path with spaces reaches avp.exe as one
+			// argument.
+			string args = " SCAN  /i4 /fa /RA:AppVManage_LastScan.log \"" + foldername + "\"";
 			DumpToTextLog((int)bitmask_logtype.operational, @"""" + R_Kaspersky_Internet_Exe + @"""" + args);
 			ProcessStartInfo psi = new ProcessStartInfo(@"""" + R_Kaspersky_Internet_Exe + @"""", args);
 			psi.CreateNoWindow = false;
@@ -398,7 +398,7 @@ namespace AppV_Manage
 		}
 		private void Launch_KasperskyPure_FolderScan(string foldername)
 		{
-			string args = " SCAN  /i4 /fa /RA:AppVManage_LastScan.log " + foldername;
+			string args = " SCAN  /i4 /fa /RA:AppVManage_LastScan.log \"" + foldername + "\"";
 			DumpToTextLog((int)bitmask_logtype.operational, @"""" + R_Kaspersky_Pure_Exe + @"""" + args);
 			ProcessStartInfo psi = new ProcessStartInfo(@"""" + R_Kaspersky_Pure_Exe + @"""", args);
 			psi.CreateNoWindow = false;
@@ -409,7 +409,7 @@ namespace AppV_Manage
 		}
 		private void Launch_KasperskyKes_FolderScan(string foldername)
 		{
-			string args = " SCAN  /i4 /fa /RA:AppVManage_LastScan.log " + foldername;
+			string args = " SCAN  /i4 /fa /RA:AppVManage_LastScan.log \"" + foldername + "\"";
 			DumpToTextLog((int)bitmask_logtype.operational, @"""" + R_Kaspersky_Kes_Exe + @"""" + args);
 			ProcessStartInfo psi = new ProcessStartInfo(@"""" + R_Kaspersky_Kes_Exe + @"""", args);
 			psi.CreateNoWindow = false;
@@ -419,7 +419,7 @@ namespace AppV_Manage
 		}
 		private void Launch_TrendOfficeScan_FolderScan(string foldername)
 		{
-			string args = " -manual_scan_target " + foldername;
+			string args = " -manual_scan_target \"" + foldername + "\"";
 			DumpToTextLog((int)bitmask_logtype.operational, @"""" + R_Trend_OfficeScan_Exe + @"""" + args);
 			ProcessStartInfo psi = new ProcessStartInfo(@"""" + R_Trend_OfficeScan_Exe + @"""", args);
 			psi.CreateNoWindow = false;
