@@ -100,6 +100,7 @@ namespace AppV_Manage
                     else
                     {
                         psCommand = "Publish-AppvClientPackage -PackageId " + pkgitem.PackageId + " -VersionId " + pkgitem.VersionId + " -Global";
+                        if (ConfigFile.Length > 0) psCommand = psCommand + " -DynamicUserConfigurationPath " + PsQuote(ConfigFile);
                         // This branch is for non-admin sessions. The command is passed as text to
                         // a separate powershell.exe. -ExecutionPolicy Bypass and -NoProfile keep
                         // local policy and profile scripts from affecting this one call.
