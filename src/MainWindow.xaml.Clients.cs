@@ -32,7 +32,7 @@ namespace AppV_Manage
         private void CliMi_Remove_MouseDoubleClick(object sender, RoutedEventArgs e)
         {
             // Buttons stay disabled until the background client refresh rebuilds them; an
-            // out-of-range selection returns with them still disabled.
+            // out-of-range selection or a failure also starts that refresh.
             UNC_DisableAllButtons();
 
             string script_string = "";
@@ -61,7 +61,8 @@ namespace AppV_Manage
                         // no longer published when Remove-AppvClientPackage runs.
                         if (((PkgItem)DG_ClientPkgs.Items[rownum]).IsPublishedToUser)
                         {
-                            Runspace myRSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                            using (Runspace myRSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create()))
+                            {
                             myRSpace.Open();
                             if (R_RequirePSImport)
                             {
@@ -114,13 +115,15 @@ namespace AppV_Manage
                                 }
                                 AddPsResultInfo(cmd_string, "OK.");
                             }
+                            }
                         }
 
                         // A package can be published both to the user and globally; both unpublish
                         // steps can run in one click.
                         if (((PkgItem)DG_ClientPkgs.Items[rownum]).IsPublishedGlobally)
                         {
-                            Runspace myRSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                            using (Runspace myRSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create()))
+                            {
                             myRSpace.Open();
                             if (R_RequirePSImport)
                             {
@@ -169,6 +172,7 @@ namespace AppV_Manage
                                 }
                                 AddPsResultInfo(cmd_string, "OK.");
                             }
+                            }
                         }
 
                         #region Uses Windows PowerShell
@@ -176,7 +180,8 @@ namespace AppV_Manage
                         {
                             // The remove step runs whatever the publish state, in its own
                             // runspace.
-                            Runspace myRSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                            using (Runspace myRSpace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create()))
+                            {
                             myRSpace.Open();
                             if (R_RequirePSImport)
                             {
@@ -228,6 +233,7 @@ namespace AppV_Manage
                                 // Refreshes the client list after the admin path; the outer call
                                 // below runs it again for both paths.
                                 GetDataFromClientInBackground();
+                            }
                             }
                         }
                         #endregion
@@ -374,7 +380,12 @@ namespace AppV_Manage
                     err = "ERROR in Remove_Click: " + ex.Message;
                     DumpToTextLog(1, err);
                     AddPsResultInfo(script_string, err);
+                    GetDataFromClientInBackground();
                 }
+            }
+            else
+            {
+                GetDataFromClientInBackground();
             }
         }
 
