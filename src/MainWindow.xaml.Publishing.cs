@@ -32,6 +32,7 @@ namespace AppV_Manage
             // Re-selects the package last remembered by UNC path, so a refresh keeps the user's
             // place.
             int ipos = UncPackage_FindByUncPath(Publishing_RememberedUNC);
+            if (ipos >= 0) ipos = DG_UncPkgs.Items.IndexOf(_UncPkgCollection[ipos]);
             if ( ipos >= 0)
             {
                 DG_UncPkgs.SelectedIndex = ipos;
@@ -231,7 +232,7 @@ namespace AppV_Manage
 
             if (!R_RoleTabFeatures.ViewOnlyPub)
             {
-                Packages_APUAll_Button.IsEnabled = false;
+                Packages_APUAll_Button.IsEnabled = true;
             }
 
             if (piw != null && piw.IsAtClient)
