@@ -157,7 +157,7 @@ namespace AppV_Manage
                 // several match, the last one enumerated wins.
                 DotNetNIList.Add("$PVAD = \"C:\\PVAD\"");
                 DotNetNIList.Add("$possiblePvadDirs=get-childitem -Directory \"C:\\\"");
-                DotNetNIList.Add("foreach ($dir in $possiblePvadDirs) { if ($dir.Name.Contains('-')) { $PVAD = $dir.Name } }");
+                DotNetNIList.Add("foreach ($dir in $possiblePvadDirs) { if ($dir.Name.Contains('-')) { $PVAD = $dir.FullName } }");
                 DotNetNIList.Add(" ");   
             }
 
@@ -411,7 +411,8 @@ namespace AppV_Manage
                 // Example: "[{ProgramFilesX86}]\App\a.exe" becomes
                 // "Root\VFS\ProgramFilesX86\App\a.exe". Substring(2, ...) drops the leading "[{",
                 // and close+2 skips "}]". A string with no '}' is returned unchanged.
-                returnstring = "Root\\VFS\\" + targetstring.Substring(2, placebracketclose - 2) + targetstring.Substring(placebracketclose + 2);
+                if (targetstring.Substring(2, placebracketclose - 2) == "AppVPackageRoot") { returnstring = "Root" + targetstring.Substring(placebracketclose + 2); }
+                else { returnstring = "Root\\VFS\\" + targetstring.Substring(2, placebracketclose - 2) + targetstring.Substring(placebracketclose + 2); }
             }
 
             return returnstring;
