@@ -460,7 +460,7 @@ namespace AppV_Manage
         {
             string sOutVal = sInVal;
 
-            if (!KeyHas_OverrideLocal)
+            if (!KeyHas_OverrideLocal && !KeyHas_DeletionMarker)
             {
                 string fullname = GetFullName(null);
                 if (fullname.StartsWith("MACHINE") || fullname.StartsWith("USER"))
