@@ -110,7 +110,7 @@ namespace AppV_Manage
                                 data = "";
                                 foreach (byte b in Data)
                                 {
-                                    data += b.ToString("X");
+                                    data += b.ToString("X2");
                                 }
                             }
                             break;
