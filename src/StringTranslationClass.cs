@@ -77,15 +77,15 @@ namespace AppV_Manage
                 else if (ToCache)
                 {
                     // From cache route in windows
-                    string x = value.Substring(2);
-                    // This branch assumes the token starts the string: Substring(2) drops "[{" and
-                    // ignores start_index. For "[{Windows}]\a", x is "Windows}]\a", index is 7 and
+                    string x = value.Substring(start_index + 2);
+                    // Substring(start_index + 2) drops any text before the token and "[{". For
+                    // "[{Windows}]\a", x is "Windows}]\a", index is 7 and
                     // tmp becomes "Windows\a".
                     int index = x.IndexOf('}');
                     string tmp = x.Substring(0, index);
-                    // The two characters "}]" after the folder name are skipped so the remainder
+                    // Everything up to and including the closing "}]" is skipped so the remainder
                     // joins directly onto the name.
-                    if (x.Length > index + 2) tmp += x.Substring(index + 2);
+                    if (end_index < value.Length) tmp += value.Substring(end_index);
                     // Result is install root\PackageId\VersionId\Root\VFS\ plus the folder name
                     // and remainder, e.g. ...\Root\VFS\Windows\a.
                     retstring = MainWindow.Get_ClientConfigPackageInstallRoot() +
@@ -93,16 +93,16 @@ namespace AppV_Manage
                             tmp;
 
                     // Fallback only when nothing exists at the cache path; the first table entry
-                    // that prefixes the built path wins, and the original input after that entry's
-                    // length is appended.
+                    // that prefixes the token wins, and the original input after the token is
+                    // appended.
                     if (!File.Exists(retstring) && !Directory.Exists(retstring))
                     {
                         // return the buildVirtualPath substitution
                         foreach (AV5SubListItem item in sublist.Items)
                         {
-                            if (retstring.StartsWith(item.variablized))
+                            if (m.StartsWith(item.variablized))
                             {
-                                retstring = item.real + inputstring.Substring(item.variablized.Length);
+                                retstring = item.real + inputstring.Substring(start_index + item.variablized.Length);
                                 break;
                             }
                         }
@@ -154,7 +154,7 @@ namespace AppV_Manage
                         returnstring = MainWindow.Get_ClientConfigPackageInstallRoot() +
                             "\\" + p.PackageId + "\\" + p.VersionId + "\\" + inputstring.Replace('/', '\\').Replace("%7B", "{").Replace("%7D", "}");
                     }
-                    else
+                    else if (inputstring.StartsWith("Root/VFS/"))
                     {
                         // Substring(9) removes the 9 characters "Root/VFS/". For
                         // "Root/VFS/ProgramFilesX86/App/a.exe" this leaves
