@@ -78,7 +78,15 @@ namespace AppV_Manage
                 DirectoryInfo path = new DirectoryInfo(_Path);
                 // This counts .AppV files at every depth, whatever MaxParseDepth says. The count
                 // is used only to size the progress step.
-                int fcount = path.EnumerateFileSystemInfos("*.AppV", SearchOption.AllDirectories).Count();
+                int fcount = 0;
+                try
+                {
+                    fcount = path.EnumerateFileSystemInfos("*.AppV", SearchOption.AllDirectories).Count();
+                }
+                catch (Exception ex)
+                {
+                    MainWindow.DumpToTextLog(1, "UncPkg count warning = " + ex.Message);
+                }
 
                 // One step is spent on the enumeration itself before any package is handled.
                 if (overallprogress < max )
@@ -100,7 +108,7 @@ namespace AppV_Manage
                 else
                 {
                     // With no files there is nothing to divide, so a step of 1 avoids dividing by
-                    // zero. No package will use it.
+                    // zero. Packages use it only when the count could not be taken.
                     OverallIncrement = 1;
                 }
 
