@@ -685,12 +685,16 @@ namespace AppV_Manage
                     foreach (UserFileRedirects UFR in UFR_List)
                     {
                         // The new expression never yields null, so this check always passes. A
-                        // missing folder makes EnumerateDirectories throw, which here aborts the
-                        // whole call through the outer catch.
+                        // missing folder makes EnumerateDirectories throw, which skips only that
+                        // mapping.
                         DirectoryInfo di = new DirectoryInfo(UFR.TargetVolumeName + "\\" + UFR.TargetLongName);
                         if (di != null)
                         {
-                            Add2TreeRecursive(UFR, di);
+                            try
+                            {
+                                Add2TreeRecursive(UFR, di);
+                            }
+                            catch { }
                         }
                     }
                 }
@@ -755,11 +759,11 @@ namespace AppV_Manage
                     if (regkeyPkg != null)
                     {
                         // Each OpenSubKey in this chain returns null when the key is missing, so a
-                        // package the user never ran throws here. That exception reaches the outer
-                        // catch and ends the whole group scan, not just this package.
-                        RegistryKey regkeyCOM = regkeyPkg.OpenSubKey("UserConfig").OpenSubKey(UserSidString).OpenSubKey("CopyOnWriteMappings", false);
+                        // package the user never ran yields no mappings and the scan moves on to
+                        // the next package.
+                        RegistryKey regkeyCOM = regkeyPkg.OpenSubKey("UserConfig")?.OpenSubKey(UserSidString)?.OpenSubKey("CopyOnWriteMappings", false);
 
-                        string[] UFRkeys = regkeyCOM.GetSubKeyNames();
+                        string[] UFRkeys = regkeyCOM != null ? regkeyCOM.GetSubKeyNames() : new string[0];
                         foreach (string s in UFRkeys)
                         {
                             try
@@ -837,7 +841,7 @@ namespace AppV_Manage
                     }
                 }
 
-                // Unlike UsePackage, each mapping here is wrapped in its own try, so one missing
+                // As in UsePackage, each mapping here is wrapped in its own try, so one missing
                 // folder skips only itself.
                 if (UFR_List.Count > 0)
                 {
@@ -1053,7 +1057,7 @@ namespace AppV_Manage
                 treeView_Files.Width = e.NewSize.Width - 45;
                 listBoxDetailDisplay.Width = e.NewSize.Width - 45;
             }
-            if (e.NewSize.Height > 170)
+            if (e.NewSize.Height > 265)
             {
                 treeView_Files.Height = e.NewSize.Height - 265;
             }
