@@ -1135,7 +1135,7 @@ namespace AppV_Manage {
 
         /// <summary>
         /// The 45 and 265 offsets keep room for the window chrome, the labels and the detail list
-        /// below the tree. Below 100 wide or 170 high, the last sizes are kept, so the widths and
+        /// below the tree. Below 100 wide or 265 high, the last sizes are kept, so the widths and
         /// height never go negative.
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e) {
@@ -1143,7 +1143,7 @@ namespace AppV_Manage {
                 this.treeView_Registry.Width = e.NewSize.Width - 45;
                 this.listBoxDetailDisplay.Width = e.NewSize.Width - 45;
             }
-            if (e.NewSize.Height > 170) {
+            if (e.NewSize.Height > 265) {
                 this.treeView_Registry.Height = e.NewSize.Height - 265;
             }
         }
