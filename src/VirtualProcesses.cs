@@ -33,7 +33,7 @@ namespace AppV_Manage
     }
     /// <summary>
     /// Builds one snapshot of the virtual processes per call. Each call opens a new runspace, and
-    /// the runspace is not closed here.
+    /// disposes it before returning.
     /// </summary>
     public class List_VirtualProcesses
     {
@@ -46,9 +46,10 @@ namespace AppV_Manage
         {
             bool retstat = true;
             String ourcommand = "";
+            Runspace runspace = null;
             try
             {
-                Runspace runspace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                runspace = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                 runspace.Open();
                 // A null invokestring skips this step. Otherwise the script runs in the same
                 // runspace before the query, so any state it sets applies to every pipeline that
@@ -270,6 +271,11 @@ namespace AppV_Manage
                 TheCommand.Add(ourcommand);
                 TheResult.Add(e.Message);
                 retstat = false;
+            }
+            finally
+            {
+                if (runspace != null)
+                    runspace.Dispose();
             }
 
             return retstat;
