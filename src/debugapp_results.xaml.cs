@@ -1211,9 +1211,10 @@ namespace AppV_Manage
                                 {
                                     oneItem.TooltipDisplay = item.ImageName;
                                     oneItem.ProcessNameEquiv = item.ImageName;
-                                    if (item.sVirtualEnvironment.Length > 0)
+                                    int parsedVeId;
+                                    if (item.sVirtualEnvironment.Length > 0 && int.TryParse(item.sVirtualEnvironment, out parsedVeId))
                                     {
-                                        oneItem.VeId = Convert.ToInt32(item.sVirtualEnvironment);
+                                        oneItem.VeId = parsedVeId;
                                         oneItem.HasVeId = true;
                                     }
                                     oneItem.UpdateDisplayName();
@@ -1224,9 +1225,10 @@ namespace AppV_Manage
                             if (found == false)
                             {
                                 int veId = -1;
-                                if (item.sVirtualEnvironment.Length > 0)
+                                int parsedNewVeId;
+                                if (item.sVirtualEnvironment.Length > 0 && int.TryParse(item.sVirtualEnvironment, out parsedNewVeId))
                                 {
-                                    veId = Convert.ToInt32(item.sVirtualEnvironment);
+                                    veId = parsedNewVeId;
                                 }
                                 // End stays DateTime.MaxValue until the matching stop event sets
                                 // it. veId is -1 when no environment is known yet.
@@ -1687,7 +1689,17 @@ namespace AppV_Manage
             {
                 Thread.CurrentThread.Name = "ETWReaderUser";
             }
-            myTraceEventSession_USER = new Microsoft.Diagnostics.Tracing.Session.TraceEventSession("AppV_Manage_TraceUser");
+            try
+            {
+                myTraceEventSession_USER = new Microsoft.Diagnostics.Tracing.Session.TraceEventSession("AppV_Manage_TraceUser");
+            }
+            catch
+            {
+                // PreLaunch is waiting on this flag, so it must be cleared even when the session
+                // cannot be created.
+                WaitingForEventStart_USER = false;
+                throw;
+            }
             //----------------------------The Microsoft-AppV-Client-Reporting event for "AppV_Manage_TraceUser".--
             count = ETWTraceInBackground_DoWork_USER_AppvClientReporting(worker, count);
             //-----------------------------The Microsoft-AppV-Client event for "AppV_Manage_TraceUser".--
