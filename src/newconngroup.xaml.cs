@@ -498,8 +498,12 @@ namespace AppV_Manage
                         // now finally close the window
                         Close();
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        TheResult = TheResult + "ERROR in SaveConnectionGroup_Click: " + ex.Message + "\r\nFile=" + newfile;
+                        MainWindow.DumpToTextLog(1, TheCommand);
+                        MainWindow.DumpToTextLog(1, TheResult);
+                        ((MainWindow)Application.Current.MainWindow).AddPsResultInfo(TheCommand, TheResult);
                     }
                 }
             }
