@@ -18,6 +18,7 @@ namespace AppV_Manage
         public bool GetCollection(ObservableCollection<PkgItem> coll, string invokestring, BackgroundWorker worker, int curr, int max)
         {
             bool retval = true;
+            Runspace rs = null;
 
             try
             {
@@ -26,7 +27,7 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(8, "Begin Client Package Collection");
 
                 // Create a set of commands to execute.
-                Runspace rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
+                rs = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create());
                 rs.Open();
 
                 if (invokestring != null)
@@ -173,6 +174,13 @@ namespace AppV_Manage
                 MainWindow.DumpToTextLog(1, "ClientPkgs ERROR = " + er.Message);
                 TheResult = er.Message;
                 retval = false;
+            }
+            finally
+            {
+                if (rs != null)
+                {
+                    rs.Dispose();
+                }
             }
 
             worker.ReportProgress(max);
