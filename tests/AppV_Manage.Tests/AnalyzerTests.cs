@@ -57,13 +57,15 @@ namespace AppV_Manage.Tests
                 (Svc + "cdrv", "Type", 1),
                 (Svc + "EventLog\\Application\\ContosoSync", "EventMessageFile", "[{AppVPackageRoot}]\\msg.dll"),
                 (Svc + "EventLog\\Application\\ContosoSync", "TypesSupported", 7),
-                ("REGISTRY\\MACHINE\\Software\\Classes\\APPID\\Notes.exe", "RemoteServerName", "server1"));
+                ("REGISTRY\\MACHINE\\Software\\Classes\\APPID\\Notes.exe", "RemoteServerName", "server1"),
+                ("REGISTRY\\MACHINE\\Software\\Classes\\APPID\\{AAAAAAAA-0000-0000-0000-00000000000A}", "RemoteServerName", "server2"));
             try
             {
                 PkgItem p = Package(path);
                 var x = p.PkgAppxManifest.manifest.extensions;
                 x.ShortcutList.Add(new Shortcut { file = "[{Common Programs}]\\Contoso\\Setup .lnk", target = "[{AppVPackageRoot}]\\Scripts\\setup.cmd" });
                 x.ComObjectlist[0].AppIdList.Add(new ComAppId { name = "Notes.exe" });
+                x.ComObjectlist[0].AppIdList.Add(new ComAppId { name = "{AAAAAAAA-0000-0000-0000-00000000000A}" });
                 var issues = new Analyze_IssueTracking();
 
                 var apps = new AnalyzeApplications(p);
@@ -83,7 +85,9 @@ namespace AppV_Manage.Tests
                 Assert.Equal(new[] { false, false, true }, rows.Select(r => r.shortcutisbadbool));
                 Assert.True(rows[2].shortcutisbad_CmdBat_bool && rows[2].shortcutisbad_Space_bool);
 
-                Assert.True(new AnalyzeCOM(p, reg, null, issues).HasRemoteDCOM);
+                // Both AppIds, by name and in brace form, have a remote server.
+                var com = new AnalyzeCOM(p, reg, null, issues);
+                Assert.True(com.HasRemoteDCOM && !com.HasLocalDCOM);
 
                 var services = new AnalyzeServices(x.ServiceList, reg, null, issues);
                 Assert.Equal(2, services.VRegistryServiceList.Count);

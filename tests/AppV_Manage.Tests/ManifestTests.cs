@@ -37,6 +37,7 @@ namespace AppV_Manage.Tests
 
             var fta = Assert.Single(m.extensions.FileTypeAssociationList);
             Assert.Equal(".cnote", fta.fileextension.name);
+            Assert.Equal("true", fta.fileextension.mimeassociation);
             Assert.Equal("Contoso.Note.1", fta.progid.name);
             Assert.Equal("open", fta.progid.shellcommandsHolder.DefaultCommand);
             Assert.Equal("open", Assert.Single(fta.progid.shellcommandsHolder.shellcommands).name);
@@ -95,6 +96,21 @@ namespace AppV_Manage.Tests
             Assert.Equal("1.0", ver.versionnumber);
             Assert.Equal("Contoso Notes Type Library", ver.name);
             Assert.Equal(@"[{AppVPackageRoot}]\NotesCom.dll", Assert.Single(ver.libraries).win64);
+        }
+
+        [Fact]
+        public void Parse_TargetOsesWithoutWhitespaceBetweenThem()
+        {
+            // Adjacent TargetOS elements are all read, and the server 10.0 x64 entry is a known OS.
+            string xml = "<Package xmlns=\"http://schemas.microsoft.com/appx/2010/manifest\"><Prerequisites><TargetOSes>" +
+                "<TargetOS>WindowsClient_6.1_x64</TargetOS><TargetOS>WindowsServer_6.3_x64</TargetOS><TargetOS>WindowsServer_10.0_x64</TargetOS>" +
+                "</TargetOSes></Prerequisites></Package>";
+            var p = new AppXManifest(new MemoryStream(Encoding.UTF8.GetBytes(xml))).manifest.prerequisites;
+
+            Assert.False(p.AllOsAreOK);
+            Assert.True(p.targetOsList.targetsX64.Windows7);
+            Assert.True(p.targetOsList.targetsX64.Server2012R2);
+            Assert.True(p.targetOsList.targetsX64.Windows10Server2016);
         }
 
         [Fact]
