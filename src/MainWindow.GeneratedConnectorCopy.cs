@@ -3,7 +3,7 @@ using Gat.Controls;
 using AppV_Manage;
 using System.Diagnostics;
 using System.Windows;
-using Tim.ICSharpCode.SharpZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Diagnostics.Eventing.Reader;
 using System.Security.Principal;
 using System.Windows.Threading;
@@ -11,7 +11,7 @@ using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
 using System.Runtime.CompilerServices;
 using System.CodeDom.Compiler;
-using TraceEvent;
+using Microsoft.Diagnostics.Tracing;
 
 namespace AppV_Manage
 {
