@@ -29,7 +29,7 @@ namespace AppV_Manage.Analyzer
                     {
                         // One AppId can only set one flag, but a package with several AppIds can
                         // set both the remote and the local flag.
-                        if (ad.name != null && Analyze_VAppId_ForDCOMRemoteServer(ad.name, RegdFile_SeqNative, RegdFile_SeqWow))
+                        if (Analyze_VAppId_ForDCOMRemoteServer(ad.name, RegdFile_SeqNative, RegdFile_SeqWow))
                             HasRemoteDCOM = true;
                         else
                             HasLocalDCOM = true;
@@ -44,35 +44,25 @@ namespace AppV_Manage.Analyzer
         }
         /// <summary>
         /// Returns true when the APPID subkey for this name has a RemoteServerName value in either
-        /// hive; a null hive is skipped.
+        /// hive; a null hive is skipped. A name and a brace-wrapped GUID are looked up the same way,
+        /// and a null name finds no key.
         /// </summary>
         private bool Analyze_VAppId_ForDCOMRemoteServer(string appid, RegDatFile RegdFile_SeqNative, RegDatFile RegdFile_SeqWow)
         {
             //AppID format is {4839DDB7-58C2-48F5-8283-E1D1807D0D7D}
             if (RegdFile_SeqNative != null)
             {
-                // A brace-wrapped GUID is opened directly under Classes\APPID and checked for a
-                // remote server value.
-                if (appid.StartsWith("{"))
+                // AppIds are looked up as children of Classes\APPID; a missing key or a key with
+                // no children falls through to the Wow hive.
+                RKey AppIDSubKey = RegdFile_SeqNative.OpenKey(@"Registry\Machine\Software\Classes\APPID");
+                if (AppIDSubKey != null && AppIDSubKey.ChildNodes != null)
                 {
-                    RKey guidKey = RegdFile_SeqNative.OpenKey(@"Registry\Machine\Software\Classes\APPID\" + appid);
-                    if (guidKey != null && guidKey.FindValueName("RemoteServerName") != null)
-                        return true;
-                }
-                else
-                {
-                    // Named AppIds are looked up as children of Classes\APPID; a missing key or a
-                    // key with no children falls through to the Wow hive.
-                    RKey AppIDSubKey = RegdFile_SeqNative.OpenKey(@"Registry\Machine\Software\Classes\APPID");
-                    if (AppIDSubKey != null && AppIDSubKey.ChildNodes != null)
+                    RKey mykey = AppIDSubKey.FindSubkey(appid);
+                    if (mykey != null)
                     {
-                        RKey mykey = AppIDSubKey.FindSubkey(appid);
-                        if (mykey != null)
-                        {
-                            //x86 path, look for remote server string here
-                            if (mykey.FindValueName("RemoteServerName") != null)
-                                return true;
-                        }
+                        //x86 path, look for remote server string here
+                        if (mykey.FindValueName("RemoteServerName") != null)
+                            return true;
                     }
                 }
             }
@@ -83,24 +73,15 @@ namespace AppV_Manage.Analyzer
             { 
                 // The Wow hive is checked the same way, so a remote server entry in either hive is
                 // enough.
-                if (appid.StartsWith("{"))
+                RKey AppIDSubKey = RegdFile_SeqWow.OpenKey(@"Registry\Machine\Software\Classes\APPID");
+                if (AppIDSubKey != null && AppIDSubKey.ChildNodes != null)
                 {
-                    RKey guidKey = RegdFile_SeqWow.OpenKey(@"Registry\Machine\Software\Classes\APPID\" + appid);
-                    if (guidKey != null && guidKey.FindValueName("RemoteServerName") != null)
-                        return true;
-                }
-                else
-                {
-                    RKey AppIDSubKey = RegdFile_SeqWow.OpenKey(@"Registry\Machine\Software\Classes\APPID");
-                    if (AppIDSubKey != null && AppIDSubKey.ChildNodes != null)
+                    RKey mykey = AppIDSubKey.FindSubkey(appid);
+                    if (mykey != null)
                     {
-                        RKey mykey = AppIDSubKey.FindSubkey(appid);
-                        if (mykey != null)
-                        {
-                            //x64 path, look for remote server string here
-                            if (mykey.FindValueName("RemoteServerName") != null)
-                                return true;
-                        }
+                        //x64 path, look for remote server string here
+                        if (mykey.FindValueName("RemoteServerName") != null)
+                            return true;
                     }
                 }
             }
