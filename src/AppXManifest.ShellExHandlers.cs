@@ -948,9 +948,10 @@ namespace AppV_Manage
                                             // ReadElementString throws if the Class element has
                                             // child elements. The catch then drops this class and
                                             // logs it, and the other classes are still collected.
-                                            bool hasValueAttr = xC.GetAttribute("Value") != null;
+                                            // The text becomes the value only when no Value attribute
+                                            // set one above.
                                             string elemText = xC.ReadElementString();
-                                            if (!hasValueAttr)
+                                            if (tclass.value == null)
                                             {
                                                 tclass.value = elemText;
                                             }
