@@ -107,10 +107,9 @@ namespace AppV_Manage.Analyzer
                                             // other than LocalSystem.
                                             if (thispkg.ObjectName == null || !thispkg.ObjectName.Equals("LocalSystem"))
                                                 Count_ServicesNotLocalMachine++;
-                                            // Type values 0 and 1 are what this counter tallies. A
-                                            // Type value that was never read also stays at 0 and
-                                            // is counted here.
-                                            if (thispkg.Type == 0u || thispkg.Type == 1u)
+                                            // Start values 0 (boot) and 1 (system) are what this
+                                            // counter tallies.
+                                            if (thispkg.Start == 0u || thispkg.Start == 1u)
                                                 Count_BootSystemType++;
                                             if (thispkg.CountTriggers > 0)
                                                 Count_TriggerStart++;
@@ -156,7 +155,7 @@ namespace AppV_Manage.Analyzer
                                             VRegistryService thispkg = ReadVRegService(k, vServices);
                                             if (thispkg.ObjectName == null || !thispkg.ObjectName.Equals("LocalSystem"))
                                                 Count_ServicesNotLocalMachine++;
-                                            if (thispkg.Type == 0u || thispkg.Type == 1u)
+                                            if (thispkg.Start == 0u || thispkg.Start == 1u)
                                                 Count_BootSystemType++;
                                             if (thispkg.CountTriggers > 0)
                                                 Count_TriggerStart++;

@@ -50,9 +50,11 @@ namespace AppV_Manage.Tests
                 (Svc + "ContosoSync", "ImagePath", "[{AppVPackageRoot}]\\NotesSync.exe"),
                 (Svc + "ContosoSync", "ObjectName", "LocalSystem"),
                 (Svc + "ContosoSync", "Type", 16),
+                (Svc + "ContosoSync", "Start", 2),
                 (Svc + "Other", "ImagePath", "[{AppVPackageRoot}]\\Other.exe"),
                 (Svc + "Other", "ObjectName", ".\\svcuser"),
                 (Svc + "Other", "Type", 16),
+                (Svc + "Other", "Start", 1),
                 (Svc + "cdrv", "ImagePath", "\\??\\[{AppVPackageRoot}]\\cdrv.sys"),
                 (Svc + "cdrv", "Type", 1),
                 (Svc + "EventLog\\Application\\ContosoSync", "EventMessageFile", "[{AppVPackageRoot}]\\msg.dll"),
@@ -93,6 +95,7 @@ namespace AppV_Manage.Tests
                 Assert.Equal(2, services.VRegistryServiceList.Count);
                 Assert.True(services.VRegistryServiceList.Single(s => s.RegKey == "ContosoSync").FoundInManifest);
                 Assert.Equal(1, services.Count_ServicesNotLocalMachine);
+                Assert.Equal(1, services.Count_BootSystemType);
                 Assert.Equal("\\??\\[{AppVPackageRoot}]\\cdrv.sys", Assert.Single(services.VRegistryDriverServiceList).ImagePath);
                 VEventLog log = Assert.Single(services.VEventLogs);
                 Assert.Equal("EventLog\\Application\\ContosoSync", log.name);
@@ -107,8 +110,8 @@ namespace AppV_Manage.Tests
 
                 new AnalyzeScripts(p, issues);
 
-                // 4 name ending in a space, 23 account, 24 driver, 27 event log, 28 remote DCOM, 30 scripts, 48 .cmd shortcut, 59 PATH.
-                Assert.Equal(new[] { 4, 23, 24, 27, 28, 30, 48, 59 }, Raised(issues));
+                // 4 name ending in a space, 23 account, 24 driver, 25 system start, 27 event log, 28 remote DCOM, 30 scripts, 48 .cmd shortcut, 59 PATH.
+                Assert.Equal(new[] { 4, 23, 24, 25, 27, 28, 30, 48, 59 }, Raised(issues));
             }
             finally { File.Delete(path); }
         }
