@@ -879,11 +879,8 @@ namespace AppV_Manage
                             case "CLASSID":
                                 ie_class.classid = xR.ReadInnerXml();
                                 break;
-                            // ClassId and AlternateClassId are both written to the same classid
-                            // field. Whichever of the two comes later in the document is the value
-                            // that is kept.
                             case "ALTERNATECLASSID":
-                                ie_class.classid = xR.ReadInnerXml();
+                                ie_class.alternateclassid = xR.ReadInnerXml();
                                 break;
                             case "COMPATIBILITYFLAGS":
                                 ie_class.compatibilityflags = xR.ReadInnerXml();

@@ -300,7 +300,7 @@ namespace AppV_Manage
 
                                                 case "FRIENDLYTYPENAME":
                                                     {
-                                                        try { urlp.applicationurlprotocol.defaulticon = xU.ReadElementContentAsString(); }
+                                                        try { urlp.applicationurlprotocol.friendlytypename = xU.ReadElementContentAsString(); }
                                                         catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.FriendlyTypeName ERR=" + ex.Message.ToString()); }
 
                                                         break;

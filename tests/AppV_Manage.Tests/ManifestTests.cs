@@ -49,7 +49,10 @@ namespace AppV_Manage.Tests
             var m = Load().manifest;
             var x = m.extensions;
 
-            Assert.Equal("cnote", Assert.Single(x.UrlProtocolList).name);
+            var url = Assert.Single(x.UrlProtocolList);
+            Assert.Equal("cnote", url.name);
+            Assert.Equal(@"[{AppVPackageRoot}]\Notes.exe,0", url.applicationurlprotocol.defaulticon);
+            Assert.Equal("Contoso Note Link", url.applicationurlprotocol.friendlytypename);
             var ap = Assert.Single(x.ManifestAppPathList._AppPathList);
             Assert.Equal("Notes.exe", ap.Name);
             Assert.Equal(@"[{AppVPackageRoot}]\bin", ap.Paths);
@@ -68,6 +71,9 @@ namespace AppV_Manage.Tests
             var ax = Assert.Single(x.ActiveXs).registration;
             Assert.Null(ax.x86);
             Assert.Equal("true", ax.x64.preapproved);
+            var compat = ax.x64.internetexplorer.activexcompatibility.cclass;
+            Assert.Equal("{AAAAAAAA-0000-0000-0000-000000000004}", compat.classid);
+            Assert.Equal("{AAAAAAAA-0000-0000-0000-000000000005}", compat.alternateclassid);
             var browser = Assert.Single(x.SoftwareClientList).Browser;
             Assert.Equal(@"[{AppVPackageRoot}]\Notes.exe,0", browser.defaulticon);
             Assert.Equal("Contoso Browser", browser.description);
