@@ -225,8 +225,8 @@ namespace AppV_Manage
                 {
                     try
                     {
-                        // Subfolders are also handled once per base folder, and the recursion runs
-                        // inside this loop, so each base folder walks the subtree again.
+                        // Subfolders are also handled once per base folder; the subtree itself is
+                        // walked once, after this loop.
                         foreach (string folderName in PackageFFL.BaseFolders)
                         {
                             // for folder name convert from the User profile folder equivalent to a package equivalent
@@ -245,9 +245,8 @@ namespace AppV_Manage
                             // package are listed but not counted.
                             if (isNew)
                                 NewFolderCount++;
-
-                            Add2LVWFolderRecursive(sf);
                         }
+                        Add2LVWFolderRecursive(sf);
                     }
                     catch { }
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using Microsoft.Win32;
 using AppV_Manage;
@@ -50,6 +51,30 @@ namespace AppV_Manage.Tests
                 Assert.Equal(2, list.BaseNameCount);
             }
             finally { Registry.CurrentUser.DeleteSubKeyTree(key); }
+        }
+
+        // VFiles compares a user folder with the package's base folders: each user item gets one
+        // entry per base folder, and each subtree is walked once.
+        [Fact]
+        public void UserFileFolderList_ComparesEachItemOncePerBaseFolder()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "AppV_Manage_Tests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "pkgA", "a"));
+            Directory.CreateDirectory(Path.Combine(root, "pkgB"));
+            Directory.CreateDirectory(Path.Combine(root, "user", "a", "b"));
+            File.WriteAllText(Path.Combine(root, "user", "a", "f.txt"), "x");
+            try
+            {
+                var pkg = new PackageFileFolderList();
+                pkg.ProcessPackageToList(Path.Combine(root, "pkgA"));
+                pkg.ProcessPackageToList(Path.Combine(root, "pkgB"));
+                var user = new UserFileFolderList(Path.Combine(root, "user"), pkg);
+                // a: known in pkgA, new in pkgB; a/f.txt and a/b: new in both.
+                Assert.Equal(6, user.LVVFs.Count);
+                Assert.Equal(3, user.NewFolderCount);
+                Assert.Equal(2, user.NewFileCount);
+            }
+            finally { Directory.Delete(root, true); }
         }
     }
 }
