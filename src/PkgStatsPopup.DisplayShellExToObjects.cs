@@ -260,9 +260,8 @@ namespace AppV_Manage
             DISP_AP_Path.ToolTip = "When present, value is prepended to path variable for named process only.";
 
             // The App Path check runs only when applications were analyzed and the package
-            // declares no App Paths. When App Paths are present, no fix is flagged here, whatever
-            // they contain.
-            if (0 < analyzed_applications.applist.Count && 0 == p.Archive_NumAppPaths)
+            // declares App Paths; a fix is flagged when one of them names an application's target.
+            if (0 < analyzed_applications.applist.Count && 0 < p.Archive_NumAppPaths)
             {
                 int target_match_count = 0;
                 foreach (Analyzer.AnalyzedApplication aa in analyzed_applications.applist )
