@@ -437,9 +437,8 @@ namespace AppV_Manage
         private void InstallerDownloadCompletedProd(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
             VersionProdAvail.IsEnabled = true;
-            // A failed download is not cancelled, so e.Error is not checked and this message is
-            // also shown after a failure.
-            if (!e.Cancelled)
+            // A failed download is not cancelled, so e.Error is checked as well.
+            if (!e.Cancelled && e.Error == null)
             {
                 System.Windows.Forms.MessageBox.Show("The installer Setup_AppV_Manage_" + AVM_ProductionAvailVersion + ".zip can be found in your downloads folder.", "Download Complete!", System.Windows.Forms.MessageBoxButtons.OK);
             }
@@ -470,7 +469,7 @@ namespace AppV_Manage
         private void InstallerDownloadCompletedPreProd(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
             VersionPreProdAvail.IsEnabled = true;
-            if (!e.Cancelled)
+            if (!e.Cancelled && e.Error == null)
             {
                 System.Windows.Forms.MessageBox.Show("The installer Setup_AppV_Manage_" + AVM_PreProductionAvailVersion + ".zip can be found in your downloads folder.", "Download Complete!", System.Windows.Forms.MessageBoxButtons.OK);
             }
