@@ -153,7 +153,8 @@ namespace AppV_Manage
                         }
                         catch (Exception ex)
                         {
-                            EventDebugLogDefaul_label.Content = ex.Message;
+                            // This runs on the reader's worker thread; the label belongs to the window's.
+                            Dispatcher.BeginInvoke(new Action(() => EventDebugLogDefaul_label.Content = ex.Message));
                         }
                     }
                     }
@@ -1229,7 +1230,7 @@ namespace AppV_Manage
 
 
         // NOT VIRTUALIZED in an APP
-        private bool LaunchNonPackageExternalCmd(bool requireselevation, string Cmd, string Args)
+        private bool LaunchNonPackageExternalCmd(bool requireselevation, string Name, string Cmd, string Args)
         {
             // stdout:   create task in runspace make async.
             // stderr:   start process in windowshow, w/ .StartInfo.RedirectStandardOutput = true; and .StartInfo.RedirectStandardError
@@ -1240,7 +1241,7 @@ namespace AppV_Manage
             string pscmdresult = "";
             try
             {
-                string pspreso = "$p = Get-AppvClientPackage -Name \"" + this.Name + "\"" + "\r\n";
+                string pspreso = "$p = Get-AppvClientPackage -Name \"" + Name + "\"" + "\r\n";
                 pspreso += "Start-AppvVirtualProcess -FilePath " + Cmd;
 
                 if (Args != null && Args.Length > 0)
