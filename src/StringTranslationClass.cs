@@ -160,9 +160,10 @@ namespace AppV_Manage
                         // "Root/VFS/ProgramFilesX86/App/a.exe" this leaves
                         // "ProgramFilesX86\App\a.exe".
                         returnstring = inputstring.Substring(9).Replace('/', '\\').Replace("%7B", "{").Replace("%7D", "}");
-                        // The input must have a path separator after the folder name; with none,
-                        // index is -1 and Substring throws.
+                        // With no path separator after the folder name, the whole rest is the
+                        // folder name.
                         int index = returnstring.IndexOf('\\');
+                        if (index < 0) index = returnstring.Length;
                         string temp = returnstring.Substring(0, index);
                         // The first folder name is rebuilt as a token, e.g. "[{ProgramFilesX86}]",
                         // to look it up in the table.
