@@ -76,12 +76,11 @@ namespace AppV_Manage
                 // Editing keeps the group's existing id. NewCG_BSave_Click writes that id again
                 // and only replaces the file's VersionId.
                 _NewGroupGuid = _ConnectionGroupCollectionCopy[EditingIndex].GroupId;
-                // These are the same ConnItem objects held by the existing group, not copies.
-                // Changing their flags or Order here also changes them in
-                // ConnectionGroupCollection, even if the dialog is cancelled.
+                // Copies of the group's ConnItems, so changing their flags or Order here leaves
+                // ConnectionGroupCollection as it was when the dialog is cancelled.
                 foreach (ConnItem c in _ConnectionGroupCollectionCopy[EditingIndex].ConnItemList)
                 {
-                    _SelectedConItems.Add(c);
+                    _SelectedConItems.Add(new ConnItem { PackageId = c.PackageId, VersionId = c.VersionId, DisplayVersionId = c.DisplayVersionId, Name = c.Name, IsOptionalItem = c.IsOptionalItem, AllowAnyVersion = c.AllowAnyVersion, Order = c.Order });
                 }
 
                 NewCG_Add.Visibility = Visibility.Hidden;
